@@ -1,0 +1,11 @@
+using System.ComponentModel;
+
+
+
+namespace RuntimeSupport
+{
+    internal partial class ProtectionProvider : LicenseProvider
+    {
+    }
+
+}
