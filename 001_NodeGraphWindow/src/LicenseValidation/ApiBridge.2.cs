@@ -335,7 +335,7 @@ namespace LicenseValidation
 				return false;
 			}
 
-			internal class StringKeys
+			internal partial class StringKeys
 			{
 				internal static string LookupKey01;
 				internal static string LookupKey02;
@@ -414,7 +414,7 @@ namespace LicenseValidation
 				}
 			}
 
-			internal class LicenseData
+			internal partial class LicenseData
 			{
 				internal DateTime IssueDate;
 				internal DateTime ExpiryDate;

@@ -6,5 +6,9 @@ namespace Composer.Licensing
     /// </summary>
     internal partial class AssemblyLicenseProvider : LicenseProvider
     {
+        public override License GetLicense(LicenseContext context, System.Type type, object instance, bool allowExceptions)
+        {
+            return new LicenseValidation.ApiBridge().GetLicense(context, type, instance, allowExceptions);
+        }
     }
 }

@@ -6,7 +6,7 @@ namespace NodeGraphWindow.Controls
     /// <summary>
     /// Icon panel whose single button is declared in Icons.xaml and loaded by InitializeComponent.
     /// </summary>
-    public class Icons : UserControl
+    public partial class Icons : UserControl
     {
         public Icons()
         {
