@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Windows.Media;
 using System.Xml;
-using Core.Common;
 
 namespace Graphite {
   [Serializable]

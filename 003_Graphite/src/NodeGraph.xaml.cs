@@ -12,7 +12,6 @@ using System.Xml.Serialization;
 using Ionic.Zip;
 using System.Windows.Resources;
 using Windows7.Multitouch;
-using Windows7.Multitouch.Manipulation;
 using System.Threading;
 using Graphite.Windows;
 using Data = Graphite.Utility;

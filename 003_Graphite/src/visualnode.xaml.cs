@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Effects;
 using System.Windows.Threading;
 using Graphite.Managers;
-using Graphite.Nodes;
 using Graphite.Utilities;
 using Graphite.Windows;
 using Image = System.Windows.Controls.Image;
@@ -209,7 +208,7 @@ namespace Graphite
 
         /// <summary>
         /// Media types take PresentMedia as their source when it is set and fall back to Resource
-        /// otherwise; Folder gets a GroupNode and unlisted types a DotNode.
+        /// otherwise; Folder gets a GroupNode and unlisted types a NodeUnknown dot.
         /// </summary>
         private NodeIconBase CreateNodeIcon(NodeType nodeType)
         {
@@ -283,12 +282,12 @@ namespace Graphite
         private NodeIconBase CreateGenericNode()
         {
             if (String.IsNullOrEmpty(node.PresentMedia))
-                return new DotNode()
+                return new NodeUnknown()
                 {
                     Color = node.Color
                 };
             else
-                return new DotNode()
+                return new NodeUnknown()
                 {
                     Color = node.Color
                 };
@@ -399,7 +398,7 @@ namespace Graphite
 
             if (!String.IsNullOrEmpty(this.Node.Label)) lbNodeLabel.Text = Helper.RemoveExtension(this.Node.Label);
 
-            if (this.Node.Type == Nodes.NodeType.Folder)
+            if (this.Node.Type == NodeType.Folder)
                 this.Resizer.IsResizable = true;
             else
                 this.Resizer.IsResizable = false;

@@ -88,7 +88,7 @@ namespace Graphite.Managers
 
         public enum ClusterModes: int
         {
-            Name, Type, Size, Date, Rating, Tags
+            Name, Type, Size, Date, Rating, Tags, AUTO_ARRANGE
         }
 
         #region Methods

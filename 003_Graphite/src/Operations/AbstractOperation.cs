@@ -4,12 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Graphite.Managers;
-using Graphite.Visual;
-using Graphite.ExternalInteraction.NetResources;
-using Graphite.ModalForms;
-using Graphite.Nodes;
-using Graphite.Visual.Exceptions;
-using Graphite.Visual.Filters;
 
 #endregion
 

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Graphite.Nodes;
 using Graphite.Utilities;
-using Graphite.Visual;
 
 namespace Graphite.Operations
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Xml.Linq;
-using Graphite.Diagrams;
 
 namespace Graphite.Operations
 {

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.ComponentModel;
 using System.Windows.Threading;
-using Graphite.Presentation;
 using Graphite;
 
 namespace Graphite.Windows

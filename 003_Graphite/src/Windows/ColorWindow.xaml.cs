@@ -9,7 +9,7 @@ namespace Graphite.Windows
     /// </summary>
     public partial class ColorWindow : AnimatedWindow
     {
-        public Color Color { get { return colorPicker.SelectedColor; } set { } }
+        public Color Color { get { return colorPicker.SelectedColor; } set { colorPicker.SelectedColor = value; } }
 
         public ColorWindow()
         {

@@ -1,4 +1,3 @@
-using MediaPad;
 using System;
 using System.Diagnostics;
 using System.IO;

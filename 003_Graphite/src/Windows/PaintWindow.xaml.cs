@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.IO;
 using Graphite.Windows;
 using InkCanvasAdvLib;
-using Graphite.Data;
 
 namespace Graphite.Windows
 {

@@ -1,0 +1,20 @@
+namespace Graphite.Managers
+{
+    /// <summary>
+    /// One instance per manager type, made on first use.
+    /// </summary>
+    public class Singleton<T> where T : class, new()
+    {
+        private static T instance;
+
+        public static T Instance
+        {
+            get
+            {
+                if (instance == null)
+                    instance = new T();
+                return instance;
+            }
+        }
+    }
+}
