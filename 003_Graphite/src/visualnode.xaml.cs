@@ -725,7 +725,7 @@ namespace Graphite
         private void btnIcon_Click_1(object sender, RoutedEventArgs e)
         {
             AnimatedWindow w = nodeState.PopupWindow;
-            if (w.IsPopupHidden)
+            if (w != null && w.IsPopupHidden)
                 w.AnimatedUnhide();
         }
 
