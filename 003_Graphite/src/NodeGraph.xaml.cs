@@ -653,7 +653,7 @@ namespace Graphite
 		}
 		public bool IsEditingTag()
 		{
-			return TagBeingEdited;
+			return TagBeingEdited && Graphite.EditedNodes() != 0;
 		}
 
 		private void RadioButton_Checked(object sender, RoutedEventArgs e)

@@ -1,4 +1,6 @@
+using System;
 using System.Windows;
+using System.Windows.Threading;
 
 namespace NodeGraphWindow
 {
@@ -13,7 +15,8 @@ namespace NodeGraphWindow
         public static string[] mArgs;
 
         /// <summary>
-        /// Shows the splash screen while the main window loads.
+        /// Shows the splash screen while the main window loads, then the main window, which opens
+        /// a composition given as the first argument.
         /// </summary>
         private void Application_Startup(object sender, StartupEventArgs e)
         {
@@ -22,6 +25,12 @@ namespace NodeGraphWindow
 
             Splash splash = new Splash();
             splash.Show();
+            // Lets the splash screen draw before the main window is built.
+            splash.Dispatcher.Invoke(DispatcherPriority.Render, new Action(() => { }));
+
+            MainWindow main = new MainWindow();
+            main.Show();
+            splash.Close();
         }
     }
 }

@@ -69,7 +69,21 @@ namespace NodeGraphWindow
 
 		public MainWindow()
 		{
+			// Set first: the canvas and its managers look the main window up while it is built.
+			Application.Current.MainWindow = this;
 			InitializeComponent();
+
+			aTimer = new System.Timers.Timer(1000);
+			aTimer.Elapsed += OnPopupTimerElapsed;
+			GraphControl.PresentationStart += HideTopMenu;
+			GraphControl.PresentationEnd += ShowTopMenu;
+			GraphControl.AutomaticModeChanged += ToggleManualMode;
+			GraphControl.RenameFile += SetTopMenuGraphName;
+			KeyUp += GraphControl.CanvasKeyUp;
+			LoadBackgroundImage();
+
+			if (RegistrationForm.Registry.Instance.IsRegistered != RegistrationForm.LicenseStatus.Registered)
+				Setup_logout_timer();
 		}
 
 		private void LoadBackgroundImage()

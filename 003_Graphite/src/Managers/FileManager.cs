@@ -521,14 +521,18 @@ namespace Graphite.Managers
                         string origin = v.Resource;
                         string x = v.Resource;
                         v.Resource = x;
-                        // Dictionary.Add throws if two idea nodes share the same resource path.
-                        returnValue.Add(x, origin);
-                        string originPreview = v.PresentMedia;
-                        // If only Resource is set, PresentMedia is empty here and the FileInfo
-                        // constructor throws.
-                        string xPreview = (System.Guid.NewGuid().ToString() + new FileInfo(v.PresentMedia).Extension);
-                        v.PresentMedia = xPreview;
-                        returnValue.Add(xPreview, originPreview);
+                        // Idea nodes that share a resource path, such as new ideas on the empty
+                        // board, share one packaged file.
+                        if (!returnValue.ContainsKey(x))
+                            returnValue.Add(x, origin);
+                        // An idea never opened has no preview to package.
+                        if ((string.IsNullOrEmpty(v.PresentMedia) == false))
+                        {
+                            string originPreview = v.PresentMedia;
+                            string xPreview = (System.Guid.NewGuid().ToString() + new FileInfo(v.PresentMedia).Extension);
+                            v.PresentMedia = xPreview;
+                            returnValue.Add(xPreview, originPreview);
+                        }
                     }
                 }
                 else
