@@ -14,7 +14,7 @@ namespace Graphite
     /// <summary>
     /// The canvas that shows the composition: one VisualNode per node, centred on its
     /// NodeState.Position, and a VisualEdge from each shown member to its group. The nodes are laid
-    /// out continuously on the UI thread, once a frame, until they settle.
+    /// out continuously on the UI thread, once a frame, unless the layout is frozen.
     /// </summary>
     public class GraphCanvas : Canvas
     {
@@ -44,8 +44,6 @@ namespace Graphite
         private const double MemberSpring = 0.02;
         private const double Damping = 0.8;
         private const double MaxSpeed = 30;
-        // Below this speed for every node the layout has settled and stops.
-        private const double SettledSpeed = 0.05;
 
         #endregion
 
@@ -132,6 +130,12 @@ namespace Graphite
             visual.MouseRightButtonUp += (sender, e) =>
             {
                 e.Handled = true;
+                // The node menu acts on the selection, which takes the clicked node in.
+                if (!selectedNodes.Contains(node))
+                {
+                    ClearSelection();
+                    Select(node);
+                }
                 if (VisualNodeRightClick != null)
                     VisualNodeRightClick(visual, EventArgs.Empty);
             };
@@ -142,6 +146,10 @@ namespace Graphite
             };
             Panel.SetZIndex(visual, 1);
             visual.Visibility = state.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            if (state.IsPinned)
+                visual.PinNode();
+            visual.PresentationOrder = node.PresentContent ? node.PresentationOrder.ToString() : "-";
+            visual.CheckPresentationIconsVisibiliy();
 
             nodeStates[node] = state;
             Children.Add(visual);
@@ -192,10 +200,12 @@ namespace Graphite
             }
         }
 
+        /// <summary>
+        /// Removes a node; the selection is left to the caller, which may be walking it.
+        /// </summary>
         public void DeleteNode(Node node)
         {
             RemoveNode(node);
-            selectedNodes.Remove(node);
         }
 
         /// <summary>
@@ -206,7 +216,8 @@ namespace Graphite
         public void DeleteNodeTree(Node node)
         {
             RemoveMembers(node);
-            DeleteNode(node);
+            RemoveNode(node);
+            selectedNodes.Remove(node);
         }
 
         private void RemoveMembers(Node node)
@@ -405,7 +416,6 @@ namespace Graphite
                 }
             }
 
-            double fastest = 0;
             foreach (NodeState state in shown)
             {
                 if (state.IsPinned || (dragState.IsDragging && dragState.State == state))
@@ -418,7 +428,6 @@ namespace Graphite
                     velocity = velocity / velocity.Length * MaxSpeed;
                 state.Velocity = velocity;
                 state.Position = KeepInside(state.Position + velocity);
-                fastest = Math.Max(fastest, velocity.Length);
             }
 
             foreach (NodeState state in nodeStates.Values.Where(s => !s.IsVisible))
@@ -427,9 +436,6 @@ namespace Graphite
                 if (group != null)
                     state.Position = group.Position;
             }
-
-            if (fastest < SettledSpeed)
-                frozen = true;
         }
 
         /// <summary>
@@ -671,7 +677,9 @@ namespace Graphite
                     case NodeType.VideoURL:
                     case NodeType.Audio:
                         PlayerWindow player = new PlayerWindow(node.Resource);
-                        player.NotifySnapShotPath += (sender, e) => SetPresentMedia(state, player.SnapShotFilePath);
+                        // A still of a sound player shows nothing, so audio keeps its icon.
+                        if (node.Type != NodeType.Audio)
+                            player.NotifySnapShotPath += (sender, e) => SetPresentMedia(state, player.SnapShotFilePath);
                         window = player;
                         break;
                     case NodeType.Idea:
@@ -690,7 +698,7 @@ namespace Graphite
                         return;
                 }
             }
-            catch (UriFormatException)
+            catch (Exception)
             {
                 MessageBox.Show(string.Format("{0} cannot be opened.", node.Resource));
                 return;
@@ -726,13 +734,19 @@ namespace Graphite
             host.Loaded += (sender, e) =>
             {
                 FrameworkElement target = (FrameworkElement)host.Content;
+                Window overlay;
                 if (node.Type == NodeType.Web)
                 {
                     WebBrowserOverlay browser = new WebBrowserOverlay(target);
-                    browser.WebBrowser.Navigate(node.Resource);
+                    Uri address;
+                    if (Uri.TryCreate(node.Resource, UriKind.Absolute, out address))
+                        browser.WebBrowser.Navigate(address);
+                    overlay = browser;
                 }
                 else
-                    new DocumentOverlay(target, node.Resource);
+                    overlay = new DocumentOverlay(target, node.Resource);
+                // An owned window stays up when its owner hides, so the overlay follows the host.
+                host.IsVisibleChanged += (a, b) => overlay.Visibility = host.IsVisible ? Visibility.Visible : Visibility.Hidden;
             };
             return host;
         }
@@ -1027,6 +1041,8 @@ namespace Graphite
         public void VisualNode_SetAsPresentGroup(object sender, EventArgs e)
         {
             Node group = ((VisualNode)sender).Node;
+            foreach (Node other in graph.Nodes.Where(n => n.PresentGroup && n != group).ToList())
+                RemovePresentContent(other);
             foreach (Node node in graph.Nodes)
                 node.PresentGroup = node == group;
             foreach (Node member in Utility.ParentNodes(group))

@@ -90,6 +90,7 @@ namespace Graphite
                         case 2: tmpThumb = thumb3; break;
                         case 3: tmpThumb = thumb4; break;
                     }
+                    wpThumbs.Children.Add(tmpThumb);
                     try
                     {
                         // With no PresentMedia, the node's own type decides whether this is an

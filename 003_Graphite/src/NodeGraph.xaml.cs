@@ -1159,9 +1159,12 @@ namespace Graphite
 
 		private void Window1_OnLoaded(object sender, RoutedEventArgs e)
 		{
-			// The canvas Loaded handler is attached only once this control has loaded, so
-			// graphite_Loaded runs only if the canvas loads after that.
-			this.Graphite.Loaded += graphite_Loaded;
+			// A canvas that has loaded with this control is set up at once, since its Loaded event
+			// has no handler when it is raised; otherwise it is set up when it loads.
+			if (this.Graphite.IsLoaded)
+				graphite_Loaded(this.Graphite, e);
+			else
+				this.Graphite.Loaded += graphite_Loaded;
 		}
 		
 	}

@@ -1,3 +1,4 @@
+using System;
 using Graphite;
 using Graphite.Utilities;
 using Xunit;
@@ -6,19 +7,21 @@ namespace Composer.Tests
 {
     public class NodeTypeTests
     {
+        // The expected types are named, not given as NodeType values: theory data of a type from
+        // Composer.exe is not discovered here.
         [Theory]
-        [InlineData(".JPG", NodeType.Image)]
-        [InlineData(".png", NodeType.Image)]
-        [InlineData(".mp4", NodeType.Video)]
-        [InlineData(".wav", NodeType.Audio)]
-        [InlineData(".txt", NodeType.Text)]
-        [InlineData(".docx", NodeType.Document)]
-        [InlineData(".wrl", NodeType.Web)]
-        [InlineData(".xyz", NodeType.Unknown)]
-        [InlineData("", NodeType.Unknown)]
-        public void ADroppedFileTakesItsNodeTypeFromItsExtension(string extension, NodeType expected)
+        [InlineData(".JPG", "Image")]
+        [InlineData(".png", "Image")]
+        [InlineData(".mp4", "Video")]
+        [InlineData(".wav", "Audio")]
+        [InlineData(".txt", "Text")]
+        [InlineData(".docx", "Document")]
+        [InlineData(".wrl", "Web")]
+        [InlineData(".xyz", "Unknown")]
+        [InlineData("", "Unknown")]
+        public void ADroppedFileTakesItsNodeTypeFromItsExtension(string extension, string expected)
         {
-            Assert.Equal(expected, Helper.GetNodeTypeByExtension(extension));
+            Assert.Equal((NodeType)Enum.Parse(typeof(NodeType), expected), Helper.GetNodeTypeByExtension(extension));
         }
     }
 }

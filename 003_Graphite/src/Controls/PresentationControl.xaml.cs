@@ -164,11 +164,16 @@ namespace Graphite.Controls
 
         public void ShowPopup()
         {
+            // Only a slide that is showing is shown and hidden with the blank screen.
+            if (currentWindow == null || IsHided)
+                return;
             wnd.Visibility = System.Windows.Visibility.Visible;
         }
 
         public void HidePopup()
         {
+            if (currentWindow == null || IsHided)
+                return;
             wnd.Visibility = System.Windows.Visibility.Collapsed;
         }
 

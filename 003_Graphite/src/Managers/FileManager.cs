@@ -355,6 +355,8 @@ namespace Graphite.Managers
                     }
                     e.Extract(tempFolder, ExtractExistingFileAction.OverwriteSilently);
                 }
+                // Lets the package go, so that it can be written again.
+                zip.Dispose();
                 DirectoryInfo di = new DirectoryInfo(tempFolder);
                 FileInfo[] files = di.GetFiles("*.cmp", SearchOption.TopDirectoryOnly);
                 // Only the first top-level .cmp file from the package is loaded. If the package
@@ -596,7 +598,7 @@ namespace Graphite.Managers
             this.SaveTimer = new System.Timers.Timer(3000000);
             this.SaveTimer.Elapsed +=
                 (object sender, System.Timers.ElapsedEventArgs e) =>
-                    System.Windows.Application.Current.MainWindow.Dispatcher.Invoke(
+                    System.Windows.Application.Current.Dispatcher.Invoke(
                         new System.Action(() =>
                         {
                             // Unsaved compositions are not autosaved. SaveFile also sets

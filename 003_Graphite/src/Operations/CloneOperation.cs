@@ -59,9 +59,9 @@ namespace Graphite.Operations
             // The copy is placed 30 units right of the original at the same height.
             this.Graphite.NodeStates[newNode].Position = new Point(
                 this.Graphite.NodeStates[node].Position.X + 30, this.Graphite.NodeStates[node].Position.Y);
-            // The check is on the source node's parent, while the edge is to parentNode; for
-            // children in the recursion these differ.
-            if (node.ParentNode != null)
+            // A copy with a parent (the original's, or the copied group in the recursion) is
+            // joined to it.
+            if (parentNode != null)
             {
                 newNode.ParentID = parentNode.ID;
                 this.Graphite.NodeStates[newNode].IsVisible = node.IsVisible;

@@ -47,6 +47,7 @@ namespace Graphite.Windows
              
             this.Owner = owner;
             this.Show();
+            OnSizeLocationChanged();
           }
           else
             owner.IsVisibleChanged += (a, b) =>
@@ -57,6 +58,7 @@ namespace Graphite.Windows
                   this.Owner = owner;
                   
                   this.Show();
+                  OnSizeLocationChanged();
                 }
               };
         }

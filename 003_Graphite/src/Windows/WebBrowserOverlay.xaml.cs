@@ -106,6 +106,7 @@ namespace Graphite.Windows
             {
                 Owner = m_owner;
                 Show();
+                OnSizeLocationChanged();
             }
             else
             {
@@ -115,6 +116,7 @@ namespace Graphite.Windows
                     {
                         Owner = m_owner;
                         Show();
+                        OnSizeLocationChanged();
                     }
                 };
             }
