@@ -148,8 +148,7 @@ namespace Graphite
             visual.Visibility = state.IsVisible ? Visibility.Visible : Visibility.Collapsed;
             if (state.IsPinned)
                 visual.PinNode();
-            visual.PresentationOrder = node.PresentContent ? node.PresentationOrder.ToString() : "-";
-            visual.CheckPresentationIconsVisibiliy();
+            ShowPresentationMarks(state);
 
             nodeStates[node] = state;
             Children.Add(visual);
@@ -287,22 +286,12 @@ namespace Graphite
         }
 
         /// <summary>
-        /// Shows a loaded graph as its nodes' flags say, with the lines from members to groups.
+        /// Shows a loaded graph as its nodes' flags say. Each node took its visibility, pin and
+        /// group state as it was shown, and each edge gets its line on the next frame; what is
+        /// left is to number the slides as loaded.
         /// </summary>
         public void CheckNodesVisibility()
         {
-            foreach (NodeState state in nodeStates.Values)
-            {
-                state.IsVisible = state.Node.IsVisible;
-                state.IsElapsed = state.Node.IsExpanded;
-                if (state.Node.IsPinned)
-                    state.Visual.PinNode();
-                else
-                    state.Visual.UnpinNode();
-                state.Visual.Visibility = state.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            }
-            foreach (Edge edge in graph.Edges)
-                CreateVisualForEdge(edge.From, edge.To);
             RenumberPresentation();
             UnfreezeLayout();
         }
@@ -1095,10 +1084,16 @@ namespace Graphite
             foreach (Node node in graph.Nodes)
                 node.PresentationOrder = slides.IndexOf(node) + 1;
             foreach (NodeState state in nodeStates.Values)
-            {
-                state.Visual.PresentationOrder = state.Node.PresentContent ? state.Node.PresentationOrder.ToString() : "-";
-                state.Visual.CheckPresentationIconsVisibiliy();
-            }
+                ShowPresentationMarks(state);
+        }
+
+        /// <summary>
+        /// Shows a node's slide number, and its start slide and present group icons.
+        /// </summary>
+        private static void ShowPresentationMarks(NodeState state)
+        {
+            state.Visual.PresentationOrder = state.Node.PresentContent ? state.Node.PresentationOrder.ToString() : "-";
+            state.Visual.CheckPresentationIconsVisibiliy();
         }
 
         #endregion
