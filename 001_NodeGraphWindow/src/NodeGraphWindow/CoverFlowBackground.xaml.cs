@@ -50,18 +50,18 @@ namespace NodeGraphWindow
                 this.FindResource("StringDir") as StringCollection;
             // Add the blank image at the beginning.
             string[] stock =
-                    { @"NodeGraphMainBackground\blank.jpg",
-                      @"NodeGraphMainBackground\Patterns.png",
-                      @"NodeGraphMainBackground\DarkStars1.png",
-                      @"NodeGraphMainBackground\Plus.png",
-                      @"NodeGraphMainBackground\circuits.jpg",
-                      @"NodeGraphMainBackground\circuits2.png",
-                      @"NodeGraphMainBackground\Hexes.jpg",
-                      @"NodeGraphMainBackground\Blocks.jpg",
-                      @"NodeGraphMainBackground\Microdots.jpg",
-                      @"NodeGraphMainBackground\binary.jpg",
-                      @"NodeGraphMainBackground\Letters.jpg",
-                      @"NodeGraphMainBackground\Grunge.jpg" };
+                    { "Assets/1.png",
+                      "Assets/2.png",
+                      "Assets/3.png",
+                      "Assets/4.png",
+                      "Assets/5.png",
+                      "Assets/6.png",
+                      "Assets/7.png",
+                      "Assets/8.png",
+                      "Assets/9.png",
+                      "Assets/10.png",
+                      "Assets/11.png",
+                      "Assets/12.png" };
 
             foreach (string key in stock)
                 m_FileDir.Add(key);

@@ -181,6 +181,7 @@ namespace NodeGraphWindow
 
 		public void ShowQuickStartTutorialWindow()
 		{
+			TopMenuBar.OpenLink("http://download.media.mit.edu/Composer/QuickstartTutorial_2017/quickstart_tutorial.mp4");
 		}
 
 		public void ShowIOMap()
@@ -348,7 +349,7 @@ namespace NodeGraphWindow
 			if (e.Key == Key.F1)
 				Process.Start("https://drive.google.com/file/d/16BW7Aki3KlUgxtAiwz3g17zo4BWTuKgF/view?usp=sharing");
 			else if (e.Key == Key.Q)
-				TopMenuBar.OpenLink("http://download.media.mit.edu/Composer/QuickstartTutorial_2017/quickstart_tutorial.mp4");
+				ShowQuickStartTutorialWindow();
 			else
 			{
 				if (e.Key == Key.V)
@@ -386,6 +387,7 @@ namespace NodeGraphWindow
 
 					case Key.O:
 						GraphControl.ImportGraph();
+						LoadBackgroundImage();
 						break;
 
 					case Key.Z:
@@ -689,6 +691,7 @@ namespace NodeGraphWindow
 			    if ((new FileInfo(args[0])).Extension == ".cmm")
 			    {
 			        GraphControl.ImportGraph(args[0].ToString());
+			        LoadBackgroundImage();
 			    }
 			    else
 			    {
@@ -764,6 +767,7 @@ namespace NodeGraphWindow
 		private void OnLoadGraph(object sender, EventArgs e)
 		{
 			GraphControl.LoadGraph();
+			LoadBackgroundImage();
 		}
 
 		private void OnImportGraph(object sender, EventArgs e)

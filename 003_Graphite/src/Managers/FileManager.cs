@@ -158,16 +158,15 @@ namespace Graphite.Managers
             g.CameraY = ((System.Windows.Point)(this.Browser.GetValue(Graphite.Controls.MapBrowser.SelectionCenterProperty))).Y;
             g.SerializeGraph(fileName);
             this.isNew = false;
-            this.currentFileName = fileName;
             return returnValue;
         }
         
         public bool SaveGraph()
         {
             bool returnValue = true;
-            // A composition that has never been saved has no path yet, so it goes through the Save
-            // As dialog.
-            if (this.isNew)
+            // A composition that has never been saved has no path yet, and one opened from a package
+            // has no .cmp path, so either goes through the Save As dialog.
+            if (this.isNew || !this.currentFileName.EndsWith(".cmp", StringComparison.OrdinalIgnoreCase))
             {
                 this.SaveGraphWithNewName();
             }
@@ -190,6 +189,7 @@ namespace Graphite.Managers
             if ((s.ShowDialog() == System.Windows.Forms.DialogResult.OK))
             {
                 this.SaveFile(s.FileName);
+                this.currentFileName = s.FileName;
             }
         }
         
@@ -393,7 +393,9 @@ namespace Graphite.Managers
         public bool ExportGraph()
         {
             bool returnValue = false;
-            if (this.isNew)
+            // Only a package is overwritten in place; a new composition or one opened from a .cmp
+            // goes through the Save As dialog.
+            if (this.isNew || !this.currentFileName.EndsWith(".cmm", StringComparison.OrdinalIgnoreCase))
             {
                 SaveFileDialog s = new SaveFileDialog();
                 s.DefaultExt = ".cmm";
@@ -452,7 +454,7 @@ namespace Graphite.Managers
             // they are read from. The serialized graph already refers to the keys.
             Dictionary<string, string> pathes = this.SaveGraphToExport(xFileName);
             // After export the current name points to the package, not a .cmp file, so a later
-            // plain save writes to this path.
+            // Save Current Composition writes to this path and a plain save asks for a new name.
             this.currentFileName = fileName;
             ZipFile zip = new ZipFile(fileName) { CompressionLevel = CompressionLevel.BestSpeed };
 
@@ -601,8 +603,8 @@ namespace Graphite.Managers
                     System.Windows.Application.Current.Dispatcher.Invoke(
                         new System.Action(() =>
                         {
-                            // Unsaved compositions are not autosaved. SaveFile also sets
-                            // currentFileName, so later manual saves go to the autosave file.
+                            // Unsaved compositions are not autosaved. The copy leaves
+                            // currentFileName as it is, so later manual saves go to the user's file.
                             if (!isNew)
                             {
                                 string outputName =
