@@ -173,7 +173,6 @@ namespace InkCanvasAdvLib
         /// </summary>
         public InkCanvasAdvTextMode TextMode
         {
-            get { return textMode; }
             set { textMode = value; }
         }
 
@@ -182,15 +181,7 @@ namespace InkCanvasAdvLib
         /// </summary>
         public Brush ItemForeground
         {
-            get { return itemForeground; }
-            set
-            {
-                itemForeground = value;
-                foreach (TextBox box in TargetTextBoxes())
-                {
-                    box.Foreground = value;
-                }
-            }
+            set { ApplyToTextItems(ref itemForeground, value, TextBox.ForegroundProperty); }
         }
 
         /// <summary>
@@ -198,15 +189,7 @@ namespace InkCanvasAdvLib
         /// </summary>
         public FontWeight ItemFontWeight
         {
-            get { return itemFontWeight; }
-            set
-            {
-                itemFontWeight = value;
-                foreach (TextBox box in TargetTextBoxes())
-                {
-                    box.FontWeight = value;
-                }
-            }
+            set { ApplyToTextItems(ref itemFontWeight, value, TextBox.FontWeightProperty); }
         }
 
         /// <summary>
@@ -214,15 +197,7 @@ namespace InkCanvasAdvLib
         /// </summary>
         public FontStyle ItemFontStyle
         {
-            get { return itemFontStyle; }
-            set
-            {
-                itemFontStyle = value;
-                foreach (TextBox box in TargetTextBoxes())
-                {
-                    box.FontStyle = value;
-                }
-            }
+            set { ApplyToTextItems(ref itemFontStyle, value, TextBox.FontStyleProperty); }
         }
 
         /// <summary>
@@ -230,15 +205,7 @@ namespace InkCanvasAdvLib
         /// </summary>
         public TextDecorationCollection ItemTextDecorations
         {
-            get { return itemTextDecorations; }
-            set
-            {
-                itemTextDecorations = value;
-                foreach (TextBox box in TargetTextBoxes())
-                {
-                    box.TextDecorations = value;
-                }
-            }
+            set { ApplyToTextItems(ref itemTextDecorations, value, TextBox.TextDecorationsProperty); }
         }
 
         /// <summary>
@@ -246,17 +213,11 @@ namespace InkCanvasAdvLib
         /// </summary>
         public FontFamily ItemFontFamily
         {
-            get { return itemFontFamily; }
             set
             {
-                if (value == null)
+                if (value != null)
                 {
-                    return;
-                }
-                itemFontFamily = value;
-                foreach (TextBox box in TargetTextBoxes())
-                {
-                    box.FontFamily = value;
+                    ApplyToTextItems(ref itemFontFamily, value, TextBox.FontFamilyProperty);
                 }
             }
         }
@@ -267,18 +228,7 @@ namespace InkCanvasAdvLib
         public double ItemFontSize
         {
             get { return itemFontSize; }
-            set
-            {
-                if (double.IsNaN(value) || double.IsInfinity(value) || value <= 0)
-                {
-                    throw new ArgumentOutOfRangeException("value", "A font size must be a positive number.");
-                }
-                itemFontSize = value;
-                foreach (TextBox box in TargetTextBoxes())
-                {
-                    box.FontSize = value;
-                }
-            }
+            set { ApplyToTextItems(ref itemFontSize, value, TextBox.FontSizeProperty); }
         }
 
         /// <summary>
@@ -287,11 +237,6 @@ namespace InkCanvasAdvLib
         /// </summary>
         public void Open(string path)
         {
-            if (path == null)
-            {
-                throw new ArgumentNullException("path");
-            }
-
             RemoveAll();
             if (!File.Exists(path) || new FileInfo(path).Length == 0)
             {
@@ -306,11 +251,6 @@ namespace InkCanvasAdvLib
             }
 
             XElement board = document.Root;
-            if (board == null || board.Name.LocalName != "Board")
-            {
-                throw new InvalidDataException(string.Format("{0} is not a board file.", path));
-            }
-
             string background = Attribute(board, "background");
             if (background != null)
             {
@@ -346,11 +286,6 @@ namespace InkCanvasAdvLib
         /// </summary>
         public void Save(string path)
         {
-            if (path == null)
-            {
-                throw new ArgumentNullException("path");
-            }
-
             var board = new XElement("Board", new XAttribute("version", 1));
 
             var background = Background as SolidColorBrush;
@@ -452,14 +387,14 @@ namespace InkCanvasAdvLib
                 Children.Remove(activeTextBox);
             }
 
-            TextBox box = CreateTextBox(TextMode == InkCanvasAdvTextMode.Bullet);
+            TextBox box = CreateTextBox(textMode == InkCanvasAdvTextMode.Bullet);
             box.Foreground = itemForeground;
             box.FontFamily = itemFontFamily;
             box.FontSize = itemFontSize;
             box.FontWeight = itemFontWeight;
             box.FontStyle = itemFontStyle;
             box.TextDecorations = itemTextDecorations;
-            if (TextMode == InkCanvasAdvTextMode.Bullet)
+            if (textMode == InkCanvasAdvTextMode.Bullet)
             {
                 box.Text = BulletText;
             }
@@ -818,6 +753,19 @@ namespace InkCanvasAdvLib
             }
             item.Add(new XText(box.Text));
             return item;
+        }
+
+        /// <summary>
+        /// Keeps <paramref name="value"/> in <paramref name="field"/> for new text items and sets
+        /// it on the text boxes the Item* properties apply to.
+        /// </summary>
+        private void ApplyToTextItems<T>(ref T field, T value, DependencyProperty property)
+        {
+            field = value;
+            foreach (TextBox box in TargetTextBoxes())
+            {
+                box.SetValue(property, value);
+            }
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
 // Small working replacement of the MediaViewer library (MediaViewer), written for the members
-// this program calls. It is a plain viewer, not a document renderer: images are shown as images,
-// XPS documents in a DocumentViewer, RTF and plain text as a flow document; any other file is
+// this program calls (DocumentOverlay, which opens Text and Document nodes). It is a plain
+// viewer, not a document renderer: a .txt file is shown as a flow document; any other file is
 // named, with a button that opens it in the program Windows associates with it.
 
 using System;
@@ -10,8 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using System.Windows.Media.Imaging;
-using System.Windows.Xps.Packaging;
 
 namespace MediaViewer
 {
@@ -27,14 +25,7 @@ namespace MediaViewer
             "Source", typeof(string), typeof(MediaViewer),
             new FrameworkPropertyMetadata(null, OnSourceChanged));
 
-        private static readonly string[] ImageExtensions =
-            { ".bmp", ".gif", ".ico", ".jpeg", ".jpg", ".png", ".tif", ".tiff", ".wdp", ".jxr" };
-
-        private static readonly string[] TextExtensions =
-            { ".txt", ".text", ".log", ".csv", ".xml", ".json", ".ini", ".cs", ".htm", ".html", ".md" };
-
         private readonly Border host = new Border();
-        private XpsDocument openXps;
 
         static MediaViewer()
         {
@@ -49,23 +40,6 @@ namespace MediaViewer
         {
             AddVisualChild(host);
             AddLogicalChild(host);
-            // An open XPS package is closed when the viewer leaves the tree, and shown again if it
-            // comes back.
-            Unloaded += (sender, e) =>
-            {
-                if (openXps != null)
-                {
-                    CloseXps();
-                    host.Child = null;
-                }
-            };
-            Loaded += (sender, e) =>
-            {
-                if (host.Child == null && !string.IsNullOrEmpty(Source))
-                {
-                    Show(Source);
-                }
-            };
         }
 
         /// <summary>
@@ -120,7 +94,6 @@ namespace MediaViewer
 
         private void Show(string path)
         {
-            CloseXps();
             host.Child = null;
             if (string.IsNullOrEmpty(path))
             {
@@ -128,72 +101,20 @@ namespace MediaViewer
             }
 
             string extension = (Path.GetExtension(path) ?? string.Empty).ToLowerInvariant();
+            if (extension != ".txt")
+            {
+                host.Child = CreateUnsupported(path, null);
+                return;
+            }
             try
             {
-                if (Array.IndexOf(ImageExtensions, extension) >= 0)
-                {
-                    host.Child = CreateImage(path);
-                }
-                else if (extension == ".xps" || extension == ".oxps")
-                {
-                    host.Child = CreateXpsViewer(path);
-                }
-                else if (extension == ".rtf")
-                {
-                    host.Child = CreateFlowViewer(LoadRtf(path));
-                }
-                else if (Array.IndexOf(TextExtensions, extension) >= 0)
-                {
-                    host.Child = CreateFlowViewer(LoadText(path));
-                }
-                else
-                {
-                    host.Child = CreateUnsupported(path, null);
-                }
+                host.Child = CreateFlowViewer(LoadText(path));
             }
             catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException
-                || ex is NotSupportedException || ex is ArgumentException || ex is InvalidOperationException
-                || ex is FormatException)
+                || ex is NotSupportedException || ex is ArgumentException)
             {
-                CloseXps();
                 host.Child = CreateUnsupported(path, ex.Message);
             }
-        }
-
-        private static UIElement CreateImage(string path)
-        {
-            var bitmap = new BitmapImage();
-            bitmap.BeginInit();
-            bitmap.UriSource = new Uri(Path.GetFullPath(path));
-            // The whole file is read now, so it is not kept open while shown.
-            bitmap.CacheOption = BitmapCacheOption.OnLoad;
-            bitmap.EndInit();
-            bitmap.Freeze();
-
-            var image = new Image();
-            image.Source = bitmap;
-            image.Stretch = Stretch.Uniform;
-            image.StretchDirection = StretchDirection.DownOnly;
-            return image;
-        }
-
-        private UIElement CreateXpsViewer(string path)
-        {
-            openXps = new XpsDocument(Path.GetFullPath(path), FileAccess.Read);
-            var viewer = new DocumentViewer();
-            viewer.Document = openXps.GetFixedDocumentSequence();
-            return viewer;
-        }
-
-        private static FlowDocument LoadRtf(string path)
-        {
-            var document = new FlowDocument();
-            var range = new TextRange(document.ContentStart, document.ContentEnd);
-            using (FileStream stream = File.OpenRead(path))
-            {
-                range.Load(stream, DataFormats.Rtf);
-            }
-            return document;
         }
 
         private static FlowDocument LoadText(string path)
@@ -253,15 +174,6 @@ namespace MediaViewer
             };
             panel.Children.Add(open);
             return panel;
-        }
-
-        private void CloseXps()
-        {
-            if (openXps != null)
-            {
-                openXps.Close();
-                openXps = null;
-            }
         }
     }
 }

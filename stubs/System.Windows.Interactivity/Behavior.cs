@@ -9,13 +9,6 @@ namespace System.Windows.Interactivity
     /// </summary>
     public abstract class Behavior : DependencyObject
     {
-        private readonly Type associatedType;
-
-        internal Behavior(Type associatedType)
-        {
-            this.associatedType = associatedType;
-        }
-
         /// <summary>
         /// The element this behaviour is attached to, or null.
         /// </summary>
@@ -28,33 +21,10 @@ namespace System.Windows.Interactivity
         {
         }
 
-        /// <summary>
-        /// Called when the behaviour is about to be detached from its element.
-        /// </summary>
-        protected virtual void OnDetaching()
-        {
-        }
-
         internal void Attach(DependencyObject element)
         {
-            if (!associatedType.IsInstanceOfType(element))
-            {
-                throw new InvalidOperationException(string.Format(
-                    "{0} can only be attached to a {1}, not to a {2}.",
-                    GetType().Name, associatedType.Name, element.GetType().Name));
-            }
             AttachedTo = element;
             OnAttached();
-        }
-
-        internal void Detach()
-        {
-            if (AttachedTo == null)
-            {
-                return;
-            }
-            OnDetaching();
-            AttachedTo = null;
         }
     }
 
@@ -64,15 +34,7 @@ namespace System.Windows.Interactivity
     public abstract class Behavior<T> : Behavior where T : DependencyObject
     {
         /// <summary>
-        /// Creates a behaviour that is not yet attached.
-        /// </summary>
-        protected Behavior() : base(typeof(T))
-        {
-        }
-
-        /// <summary>
-        /// The element this behaviour is attached to; null before it is attached and after it is
-        /// detached.
+        /// The element this behaviour is attached to; null before it is attached.
         /// </summary>
         protected T AssociatedObject
         {

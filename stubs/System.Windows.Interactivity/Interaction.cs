@@ -23,11 +23,6 @@ namespace System.Windows.Interactivity
         /// </summary>
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
-            if (obj == null)
-            {
-                throw new ArgumentNullException("obj");
-            }
-
             var behaviors = (BehaviorCollection)obj.GetValue(BehaviorsStoreProperty);
             if (behaviors == null)
             {

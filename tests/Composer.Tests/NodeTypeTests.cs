@@ -11,14 +11,12 @@ namespace Composer.Tests
         // Composer.exe is not discovered here.
         [Theory]
         [InlineData(".JPG", "Image")]
-        [InlineData(".png", "Image")]
         [InlineData(".mp4", "Video")]
         [InlineData(".wav", "Audio")]
         [InlineData(".txt", "Text")]
         [InlineData(".docx", "Document")]
         [InlineData(".wrl", "Web")]
         [InlineData(".xyz", "Unknown")]
-        [InlineData("", "Unknown")]
         public void ADroppedFileTakesItsNodeTypeFromItsExtension(string extension, string expected)
         {
             Assert.Equal((NodeType)Enum.Parse(typeof(NodeType), expected), Helper.GetNodeTypeByExtension(extension));

@@ -13,27 +13,19 @@ using System.Windows.Media.Imaging;
 namespace CoverFlowLib.Controls
 {
     /// <summary>
-    /// Shows a row of images, one per item of <see cref="ItemsSource"/> (each item is the path of an
-    /// image file, relative to the working folder or absolute). The selected image stands in front
-    /// and larger, the others recede to its sides. A click on an image selects it, and the Left and
-    /// Right arrow keys move the selection; <see cref="SelectedIndexChanged"/> is raised whenever it
-    /// moves. An item whose file is missing or unreadable shows an empty frame.
-    /// Written for the members the program uses: <see cref="ItemsSource"/>,
-    /// <see cref="SelectedIndex"/>, <see cref="SelectedIndexChanged"/> and the inherited
-    /// <see cref="Control.MouseDoubleClick"/>.
+    /// Shows a row of images, one per item of ItemsSource (each item is the path of an image file,
+    /// relative to the working folder or absolute). The selected image stands in front and larger,
+    /// the others recede to its sides. A click on an image selects it, and the Left and Right arrow
+    /// keys move the selection; SelectedIndexChanged is raised whenever it moves. An item whose
+    /// file is missing or unreadable shows an empty frame. Written for the members the program
+    /// uses: ItemsSource, SelectedIndex, SelectedIndexChanged and the inherited MouseDoubleClick.
     /// </summary>
     public class CoverFlow : Control
     {
-        /// <summary>
-        /// Identifies the <see cref="ItemsSource"/> dependency property.
-        /// </summary>
         public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register(
             "ItemsSource", typeof(IEnumerable), typeof(CoverFlow),
             new FrameworkPropertyMetadata(null, OnItemsSourceChanged));
 
-        /// <summary>
-        /// Identifies the <see cref="SelectedIndex"/> dependency property.
-        /// </summary>
         public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register(
             "SelectedIndex", typeof(int), typeof(CoverFlow),
             new FrameworkPropertyMetadata(-1, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
@@ -72,9 +64,6 @@ namespace CoverFlowLib.Controls
             ClipToBoundsProperty.OverrideMetadata(typeof(CoverFlow), new FrameworkPropertyMetadata(true));
         }
 
-        /// <summary>
-        /// Creates an empty cover flow.
-        /// </summary>
         public CoverFlow()
         {
             host.SetBinding(Panel.BackgroundProperty, new System.Windows.Data.Binding("Background") { Source = this });
@@ -82,13 +71,13 @@ namespace CoverFlowLib.Controls
         }
 
         /// <summary>
-        /// Raised whenever <see cref="SelectedIndex"/> changes.
+        /// Raised whenever SelectedIndex changes.
         /// </summary>
         public event EventHandler SelectedIndexChanged;
 
         /// <summary>
         /// The image paths to show. A collection that reports its changes
-        /// (<see cref="INotifyCollectionChanged"/>) is followed as it changes.
+        /// (INotifyCollectionChanged) is followed as it changes.
         /// </summary>
         public IEnumerable ItemsSource
         {
@@ -318,7 +307,7 @@ namespace CoverFlowLib.Controls
         }
 
         /// <summary>
-        /// Loads the image at <paramref name="path"/>; null when the file is missing or is not an
+        /// Loads the image at path; null when the file is missing or is not an
         /// image.
         /// </summary>
         private static ImageSource LoadImage(string path)
@@ -340,10 +329,15 @@ namespace CoverFlowLib.Controls
                 bitmap.Freeze();
                 return bitmap;
             }
-            catch (Exception ex) when (ex is IOException || ex is NotSupportedException
-                || ex is UnauthorizedAccessException || ex is ArgumentException || ex is FormatException)
+            catch (Exception ex)
             {
-                return null;
+                // Only a file that cannot be found, read or decoded gives an empty frame.
+                if (ex is IOException || ex is NotSupportedException || ex is UnauthorizedAccessException
+                    || ex is ArgumentException || ex is FormatException)
+                {
+                    return null;
+                }
+                throw;
             }
         }
 
