@@ -598,6 +598,9 @@ namespace Graphite
             {
                 Singleton<UndoRedoManager>.Instance.SaveState();
                 Singleton<OperationsManager>.Instance.JoinNodes(new List<Node> { dragged }, target.Node);
+                // A joined node is shown unselected, so it leaves the selection as well.
+                if (dragged.ParentID == target.Node.ID)
+                    Deselect(dragged);
             }
             UnfreezeLayout();
         }
@@ -668,14 +671,19 @@ namespace Graphite
                         PlayerWindow player = new PlayerWindow(node.Resource);
                         // A still of a sound player shows nothing, so audio keeps its icon.
                         if (node.Type != NodeType.Audio)
-                            player.NotifySnapShotPath += (sender, e) => SetPresentMedia(state, player.SnapShotFilePath);
+                            player.NotifySnapShotPath += (sender, e) => SetPresentMedia(node, player.SnapShotFilePath);
                         window = player;
                         break;
                     case NodeType.Idea:
                         PaintWindow paint = new PaintWindow(node.Resource);
-                        paint.NotifySnapShotPath += (sender, e) => SetPresentMedia(state, paint.SnapShotFilePath);
+                        paint.NotifySnapShotPath += (sender, e) => SetPresentMedia(node, paint.SnapShotFilePath);
                         // The board is saved anew as the window closes.
-                        paint.Closed += (sender, e) => node.Resource = paint.filepath;
+                        paint.Closed += (sender, e) =>
+                        {
+                            NodeState current = CurrentState(node);
+                            if (current != null)
+                                current.Node.Resource = paint.filepath;
+                        };
                         window = paint;
                         break;
                     case NodeType.Document:
@@ -743,13 +751,23 @@ namespace Graphite
         /// <summary>
         /// What a popup hands back as it closes becomes the node's presentation media.
         /// </summary>
-        private void SetPresentMedia(NodeState state, string path)
+        private void SetPresentMedia(Node node, string path)
         {
-            if (string.IsNullOrEmpty(path))
+            NodeState state = CurrentState(node);
+            if (string.IsNullOrEmpty(path) || state == null)
                 return;
             state.Node.PresentMedia = path;
             state.Visual.ReloadVisual();
             ReloadFolders();
+        }
+
+        /// <summary>
+        /// The state of the node of that ID in the graph now, or null: an undo or redo puts
+        /// copies in place of the nodes while a popup is open.
+        /// </summary>
+        private NodeState CurrentState(Node node)
+        {
+            return nodeStates.Values.FirstOrDefault(s => s.Node.ID == node.ID);
         }
 
         public void ShowAllPopups()
@@ -1034,7 +1052,7 @@ namespace Graphite
                 RemovePresentContent(other);
             foreach (Node node in graph.Nodes)
                 node.PresentGroup = node == group;
-            foreach (Node member in Utility.ParentNodes(group))
+            foreach (Node member in Utility.ParentNodes(group).Where(n => n.Type != NodeType.Folder))
                 member.PresentContent = true;
             RenumberPresentation();
         }
@@ -1075,7 +1093,7 @@ namespace Graphite
         /// Numbers the slides from 1, the start slide first and the rest in their earlier order,
         /// and shows each number on its node.
         /// </summary>
-        private void RenumberPresentation()
+        public void RenumberPresentation()
         {
             List<Node> slides = graph.Nodes.Where(n => n.PresentContent)
                 .OrderBy(n => n.StartSlide ? 0 : 1)

@@ -832,7 +832,7 @@ namespace Graphite
 			{
 				node.StartSlide = false;
 			}
-			ns.Visual.CheckPresentationIconsVisibiliy();
+			Graphite.RenumberPresentation();
 			popupEdit.IsOpen = false;
 		}
 
@@ -881,7 +881,7 @@ namespace Graphite
 					System.Windows.MessageBox.Show("Please select Present Group before proceeding.");
 				}
 			}
-			ns.Visual.CheckPresentationIconsVisibiliy();
+			Graphite.RenumberPresentation();
 			popupEdit.IsOpen = false;
 		}
 		private void mEditTags_Click(object sender, RoutedEventArgs e)

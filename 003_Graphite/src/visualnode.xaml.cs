@@ -731,9 +731,10 @@ namespace Graphite
 
         private void ResizableControl_Resized(double obj)
         {
-            // The resizer scale is stored as the node's repulsion factor, which SetVisualScale
-            // reads back.
-            this.Node.RepulsionKoeff = this.Resizer.Scale;
+            // Only the user's own resizing stores the resizer scale as the node's repulsion
+            // factor; the scale SetVisualScale sets from that factor leaves it alone.
+            if (this.Resizing)
+                this.Node.RepulsionKoeff = this.Resizer.Scale;
         }
 
         private void ResizableControl_StartResize()

@@ -837,6 +837,11 @@ namespace NodeGraphWindow
 			GraphControl.BeginPresentaion(true);
 		}
 
+		private void OnBeginPresentation(object sender, EventArgs e)
+		{
+			BeginPresentation();
+		}
+
 		private void OnAutoArrangeOn(object sender, EventArgs e)
 		{
 			AutoArrangeMenuItem.IsChecked = true;

@@ -217,25 +217,14 @@ namespace Graphite.Controls
                             case ".odt":
                             case ".ods":
                             case ".odp":
-                                // Document-type files are shown only through their PresentMedia;
-                                // otherwise wnd is not reassigned and the previous window is
-                                // reused.
-                                if (!string.IsNullOrEmpty(n.Node.PresentMedia))
-                                    wnd = new PresentationSlide();
-                                else
-                                    MessageBox.Show("I'm sorry, the presentation media is not available.");
-                                break;
                             case ".pak":
-                                if (!string.IsNullOrEmpty(n.Node.PresentMedia))
-                                    wnd = new PresentationSlide();
-                                else
-                                    MessageBox.Show("I'm sorry, the presentation media is not available.");
-                                break;
                             case ".mesh":
-                                if (!string.IsNullOrEmpty(n.Node.PresentMedia))
-                                    wnd = new PresentationSlide();
-                                else
+                                // Document-type files are shown only through their PresentMedia;
+                                // without it a message says so, and the show goes on with an
+                                // empty slide.
+                                if (string.IsNullOrEmpty(n.Node.PresentMedia))
                                     MessageBox.Show("I'm sorry, the presentation media is not available.");
+                                wnd = new PresentationSlide();
                                 break;
                             default:
                                 wnd = new PresentationSlide();
@@ -245,8 +234,7 @@ namespace Graphite.Controls
                     }
                 }
 
-                // Handlers are added to wnd, and on the reuse path they accumulate on the same
-                // window.
+                // Each slide is a new window, so its handlers are added once.
                 wnd.KeyUp += new KeyEventHandler((sender, e) =>
                     {
                         if (e.Key == Key.W)

@@ -25,9 +25,9 @@ namespace Graphite.Windows
 
         #region Private consts
         private const int DEF_VIDEO_OFFSET = 100;
-        private const string DEF_IMAGE_FILTER = "Images (*.bmp;*.jpg;*.gif;*.png;*.tiff)|*.bmp;*.jpg;*.gif;*.png;*.tiff;";
+        private const string DEF_IMAGE_FILTER = "Images (*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tiff)|*.bmp;*.jpg;*.jpeg;*.gif;*.png;*.tiff;";
         private const string DEF_AUDIO_FILTER = "Audio Files (*.m3u;*.mid;*.midi;*.mp3;*.m4a;*.wav;*.wma;)|*.m3u;*.mid;*.midi;*.mp3;*.m4a;*.wav;*.wma;*.mp2;*.mpa;";
-        private const string DEF_VIDEO_FILTER = "Video Files (*.avi;*.wmv;*.mpg;*mpeg;*.mp4;*.m1v;*.mp2;*.mpa;*.3gp;*.asf;*.flv;*.mov;)|*.avi;*.wmv;*.mpg;*.mpeg;*.mp4;*.m1v;*.3gp;*.asf;*.flv;*.mov;";
+        private const string DEF_VIDEO_FILTER = "Video Files (*.avi;*.wmv;*.mpg;*mpeg;*.mp4;*.m4v;*.m1v;*.mp2;*.mpa;*.3gp;*.asf;*.flv;*.mov;)|*.avi;*.wmv;*.mpg;*.mpeg;*.mp4;*.m4v;*.m1v;*.3gp;*.asf;*.flv;*.mov;";
         #endregion
 
 
@@ -193,8 +193,7 @@ namespace Graphite.Windows
             if (File.Exists(filePath))
             {
                 string extension = Path.GetExtension(filePath);
-                // The extension is matched as a substring of the filter text. Only this image
-                // check lowers its case.
+                // The extension is matched, in lower case, as a substring of the filter text.
                 bool isImage = DEF_IMAGE_FILTER.Contains(extension.ToLower());
                 IsImage = isImage;
                 if (!isImage)
@@ -241,7 +240,7 @@ namespace Graphite.Windows
                         // The toggle starts showing "Pause", matching its unchecked, playing
                         // state.
                         pauseButton.Content = FindResource("pauseContent");
-                        if (DEF_VIDEO_FILTER.Contains(sourceExtension) || xMainMedia.HasVideo)
+                        if (DEF_VIDEO_FILTER.Contains(sourceExtension.ToLower()) || xMainMedia.HasVideo)
                         {
                             xImageMediaPanel.Visibility = Visibility.Hidden;
                             xMainMedia.Visibility = Visibility.Visible;
@@ -257,7 +256,7 @@ namespace Graphite.Windows
                             xImagePnl.Visibility = Visibility.Hidden;
                             xMediaPnl.Visibility = Visibility.Visible;
                         }
-                        else if (DEF_AUDIO_FILTER.Contains(sourceExtension) || xMainMedia.HasAudio)
+                        else if (DEF_AUDIO_FILTER.Contains(sourceExtension.ToLower()) || xMainMedia.HasAudio)
                         {
                             xMainMedia.ScrubbingEnabled = false;
                             xImageMediaPanel.Visibility = Visibility.Hidden;
@@ -361,7 +360,7 @@ namespace Graphite.Windows
                 if (xMainMedia.Source != null)
                 {
                     string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension))
+                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
                     {
                         xHelpMedia.Play();
                     }
@@ -410,7 +409,7 @@ namespace Graphite.Windows
                 if (xMainMedia.Source != null)
                 {
                     string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension))
+                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
                     {
                         xHelpMedia.Pause();
                         // While audio is paused the help clip is paused and xHelpMediaVideo is
@@ -428,7 +427,7 @@ namespace Graphite.Windows
                 if (xMainMedia.Source != null)
                 {
                     string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension))
+                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
                     {
                         xHelpMedia.Visibility = Visibility.Visible;
                         xHelpMedia.Play();                        
@@ -445,7 +444,7 @@ namespace Graphite.Windows
                 if (xMainMedia.Source != null)
                 {
                     string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_VIDEO_FILTER.Contains(extension))
+                    if (DEF_VIDEO_FILTER.Contains(extension.ToLower()))
                     {
                         xMainMedia.Play();
                         System.Threading.Thread.Sleep(DEF_VIDEO_OFFSET);
@@ -458,7 +457,7 @@ namespace Graphite.Windows
                 if (xMainMedia.Source != null)
                 {
                     string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension))
+                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
                     {
                         xHelpMedia.Visibility = Visibility.Visible;
                         xHelpMedia.Play();

@@ -28,6 +28,7 @@ namespace NodeGraphWindow.Controls
         public event EventHandler ManualModeOn;
         public event EventHandler ManualModeOff;
         public event EventHandler AutoArrangeOn;
+        public event EventHandler BeginPresentation;
 
         public string GraphName
         {
@@ -68,6 +69,7 @@ namespace NodeGraphWindow.Controls
         private void ManualModeOn_Click(object sender, RoutedEventArgs e) { Raise(ManualModeOn); }
         private void ManualModeOff_Click(object sender, RoutedEventArgs e) { Raise(ManualModeOff); }
         private void AutoArrangeOn_Click(object sender, RoutedEventArgs e) { Raise(AutoArrangeOn); }
+        private void BeginPresentation_Click(object sender, RoutedEventArgs e) { Raise(BeginPresentation); }
 
         /// <summary>
         /// About hides itself on OK, so the same window is shown again until it is closed.
