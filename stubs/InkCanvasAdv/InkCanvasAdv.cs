@@ -525,14 +525,22 @@ namespace InkCanvasAdvLib
                 // path) on the board.
                 frame.BorderBrush = Brushes.Gray;
                 frame.BorderThickness = new Thickness(1);
-                var name = new TextBlock();
-                name.Text = Path.GetFileName(path ?? string.Empty);
-                name.Foreground = Brushes.Gray;
-                name.Margin = new Thickness(4);
-                name.TextTrimming = TextTrimming.CharacterEllipsis;
-                frame.Child = name;
+                frame.Child = CreateNameLabel(path, Brushes.Gray);
             }
             return frame;
+        }
+
+        /// <summary>
+        /// The file name of an item whose file is gone, shown in its place.
+        /// </summary>
+        private static TextBlock CreateNameLabel(string path, Brush foreground)
+        {
+            var name = new TextBlock();
+            name.Text = Path.GetFileName(path ?? string.Empty);
+            name.Foreground = foreground;
+            name.Margin = new Thickness(4);
+            name.TextTrimming = TextTrimming.CharacterEllipsis;
+            return name;
         }
 
         private static ImageSource LoadImage(string path)
@@ -566,12 +574,7 @@ namespace InkCanvasAdvLib
 
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
             {
-                var name = new TextBlock();
-                name.Text = Path.GetFileName(path ?? string.Empty);
-                name.Foreground = Brushes.White;
-                name.Margin = new Thickness(4);
-                name.TextTrimming = TextTrimming.CharacterEllipsis;
-                frame.Child = name;
+                frame.Child = CreateNameLabel(path, Brushes.White);
                 return frame;
             }
 
