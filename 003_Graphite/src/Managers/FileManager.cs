@@ -529,14 +529,6 @@ namespace Graphite.Managers
                         // board, share one packaged file.
                         if (!returnValue.ContainsKey(x))
                             returnValue.Add(x, origin);
-                        // An idea never opened has no preview to package.
-                        if ((string.IsNullOrEmpty(v.PresentMedia) == false))
-                        {
-                            string originPreview = v.PresentMedia;
-                            string xPreview = (System.Guid.NewGuid().ToString() + new FileInfo(v.PresentMedia).Extension);
-                            v.PresentMedia = xPreview;
-                            returnValue.Add(xPreview, originPreview);
-                        }
                     }
                 }
                 else
@@ -554,24 +546,15 @@ namespace Graphite.Managers
                             v.Resource = x;
                             returnValue.Add(x, origin);
                         }
-                        if ((string.IsNullOrEmpty(v.PresentMedia) == false))
-                        {
-                            string originPreview = v.PresentMedia;
-                            string xPreview = (System.Guid.NewGuid().ToString() + new FileInfo(v.PresentMedia).Extension);
-                            v.PresentMedia = xPreview;
-                            returnValue.Add(xPreview, originPreview);
-                        }
                     }
-                    else
-                    {
-                        if ((string.IsNullOrEmpty(v.PresentMedia) == false))
-                        {
-                            string originPreview = v.PresentMedia;
-                            string xPreview = (System.Guid.NewGuid().ToString() + new FileInfo(v.PresentMedia).Extension);
-                            v.PresentMedia = xPreview;
-                            returnValue.Add(xPreview, originPreview);
-                        }
-                    }
+                }
+                // Every type's preview is renamed and packaged; an idea never opened has none.
+                if ((string.IsNullOrEmpty(v.PresentMedia) == false))
+                {
+                    string originPreview = v.PresentMedia;
+                    string xPreview = (System.Guid.NewGuid().ToString() + new FileInfo(v.PresentMedia).Extension);
+                    v.PresentMedia = xPreview;
+                    returnValue.Add(xPreview, originPreview);
                 }
             }
             g.Scale = ((double)(this.Browser.GetValue(Graphite.Controls.MapBrowser.ScaleProperty)));
