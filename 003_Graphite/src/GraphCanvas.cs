@@ -200,14 +200,6 @@ namespace Graphite
         }
 
         /// <summary>
-        /// Removes a node; the selection is left to the caller, which may be walking it.
-        /// </summary>
-        public void DeleteNode(Node node)
-        {
-            RemoveNode(node);
-        }
-
-        /// <summary>
         /// Deletes a group with all its members. Only the node itself leaves the selection, so a
         /// caller walking the selection from its end keeps valid indices; a member met later is
         /// already gone and only leaves the selection.
@@ -215,7 +207,7 @@ namespace Graphite
         public void DeleteNodeTree(Node node)
         {
             RemoveMembers(node);
-            RemoveNode(node);
+            DeleteNode(node);
             selectedNodes.Remove(node);
         }
 
@@ -224,11 +216,14 @@ namespace Graphite
             foreach (Node member in Utility.ParentNodes(node))
             {
                 RemoveMembers(member);
-                RemoveNode(member);
+                DeleteNode(member);
             }
         }
 
-        private void RemoveNode(Node node)
+        /// <summary>
+        /// Removes a node; the selection is left to the caller, which may be walking it.
+        /// </summary>
+        public void DeleteNode(Node node)
         {
             NodeState state;
             if (!nodeStates.TryGetValue(node, out state))
@@ -419,10 +414,18 @@ namespace Graphite
                 state.Position = KeepInside(state.Position + velocity);
             }
 
+            // A hidden member waits at the first group of its edges that is shown here.
+            Dictionary<Node, NodeState> groupOf = new Dictionary<Node, NodeState>();
+            foreach (Edge edge in graph.Edges)
+            {
+                NodeState group;
+                if (!groupOf.ContainsKey(edge.From) && nodeStates.TryGetValue(edge.To, out group))
+                    groupOf[edge.From] = group;
+            }
             foreach (NodeState state in nodeStates.Values.Where(s => !s.IsVisible))
             {
-                NodeState group = GroupStateOf(state.Node);
-                if (group != null)
+                NodeState group;
+                if (groupOf.TryGetValue(state.Node, out group))
                     state.Position = group.Position;
             }
         }
@@ -434,15 +437,6 @@ namespace Graphite
         private double ClusterPull(Node node, Node other)
         {
             return ClusterStrength * Math.Min(ClusterManager.Instance.GetNodesAttraction(node, other), 30) / 30;
-        }
-
-        private NodeState GroupStateOf(Node node)
-        {
-            NodeState group = null;
-            foreach (Node to in Utility.ChildrenNodes(node))
-                if (nodeStates.TryGetValue(to, out group))
-                    break;
-            return group;
         }
 
         /// <summary>
@@ -1001,7 +995,12 @@ namespace Graphite
         /// </summary>
         private static List<string> Tags(Node node)
         {
-            return node.Description.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+            return Tags(node.Description);
+        }
+
+        private static List<string> Tags(string text)
+        {
+            return text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
         }
 
         private void ShowTagsWindow(List<Node> nodes, List<string> shared)
@@ -1012,7 +1011,7 @@ namespace Graphite
             window.Tags = string.Join(" ", shared);
             window.Done += (sender, e) =>
             {
-                List<string> edited = window.Tags.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                List<string> edited = Tags(window.Tags);
                 foreach (Node node in nodes)
                 {
                     node.Description = string.Join(" ", Tags(node).Except(shared).Concat(edited).Distinct());
@@ -1134,25 +1133,17 @@ namespace Graphite
             UnfreezeLayout();
         }
 
-        public void SetTagsClusteringVisibility(bool isVisible)
-        {
-            SetTagsClusteringVisibility(isVisible, false);
-        }
-
         /// <summary>
-        /// Shows or hides the links between top-level nodes that share a tag; with removeLinks the
-        /// hidden links are dropped, not kept for later.
+        /// Shows or hides the links between top-level nodes that share a tag. Links are drawn anew
+        /// each time they are shown, so hidden ones are dropped.
         /// </summary>
-        public void SetTagsClusteringVisibility(bool isVisible, bool removeLinks)
+        public void SetTagsClusteringVisibility(bool isVisible)
         {
             tagLinksVisible = isVisible;
             if (isVisible)
                 DrawTagLinks();
-            else if (removeLinks)
-                RemoveTagLinks();
             else
-                foreach (VisualEdge link in tagLinks)
-                    link.Opacity = 0;
+                RemoveTagLinks();
             UnfreezeLayout();
         }
 
@@ -1160,9 +1151,10 @@ namespace Graphite
         {
             RemoveTagLinks();
             List<Node> topLevel = Nodes.Where(n => n.ParentID == "").ToList();
+            List<List<string>> tags = topLevel.Select(Tags).ToList();
             for (int i = 0; i < topLevel.Count; i++)
                 for (int j = i + 1; j < topLevel.Count; j++)
-                    if (Tags(topLevel[i]).Intersect(Tags(topLevel[j]), StringComparer.OrdinalIgnoreCase).Any())
+                    if (tags[i].Intersect(tags[j], StringComparer.OrdinalIgnoreCase).Any())
                     {
                         VisualEdge link = new VisualEdge();
                         link.Stroke = Brushes.SteelBlue;

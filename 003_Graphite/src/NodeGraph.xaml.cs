@@ -223,7 +223,7 @@ namespace Graphite
 					cKey.IsChecked = value;
 					if (!value)
 					{
-						Graphite.SetTagsClusteringVisibility(false, true);
+						Graphite.SetTagsClusteringVisibility(false);
 					}
 				};
 			Singleton<DragNDropManager>.Instance.Graphite = this.Graphite;
