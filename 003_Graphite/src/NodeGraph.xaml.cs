@@ -29,7 +29,6 @@ namespace Graphite
 		private int totalFiles;
 		private bool graphiteMouseDown;
 		private Windows7.Multitouch.GestureHandler handler;
-		private Boolean TagBeingEdited = false;
 		private Boolean CanvasInitalizated = false;
 		private System.Timers.Timer PopupHideTimer = new System.Timers.Timer(1000);
 		#endregion
@@ -319,8 +318,6 @@ namespace Graphite
 			}
 			if (e.Key == Key.R)
 			{
-				// The flag is set before the rename starts; IsEditingTag reports it to callers.
-				TagBeingEdited = true;
 				Graphite.RenameNode();
 			}
 			if (e.Key == Key.S)
@@ -653,7 +650,7 @@ namespace Graphite
 		}
 		public bool IsEditingTag()
 		{
-			return TagBeingEdited && Graphite.EditedNodes() != 0;
+			return Graphite.EditedNodes() != 0;
 		}
 
 		private void RadioButton_Checked(object sender, RoutedEventArgs e)

@@ -184,29 +184,11 @@ namespace Graphite.Controls
             if(path is string)
                 {
                     // URL and web nodes are not checked for a file extension.
-                    if (n.Node.Type == NodeType.ImageURL || n.Node.Type == NodeType.Web)
-                    {
-                        wnd = new PresentationSlide();
-                    }
-                    else
+                    if (n.Node.Type != NodeType.ImageURL && n.Node.Type != NodeType.Web)
                     {
                         FileInfo modelFile = new FileInfo(path);
                         switch (modelFile.Extension.ToLower())
                         {
-                            case ".jpg":
-                            case ".bmp":
-                            case ".png":
-                            case ".tif":
-                            case ".gif":
-                            case ".avi":
-                            case ".wmv":
-                            case ".mov":
-                            case ".mpg":
-                            case ".mp4":
-                            case ".m4v":
-                                wnd = new PresentationSlide();
-                                break;
-
                             case ".pdf":
                             case ".doc":
                             case ".docx":
@@ -224,14 +206,10 @@ namespace Graphite.Controls
                                 // empty slide.
                                 if (string.IsNullOrEmpty(n.Node.PresentMedia))
                                     MessageBox.Show("I'm sorry, the presentation media is not available.");
-                                wnd = new PresentationSlide();
                                 break;
-                            default:
-                                wnd = new PresentationSlide();
-                                break;
-
                         }
                     }
+                    wnd = new PresentationSlide();
                 }
 
                 // Each slide is a new window, so its handlers are added once.

@@ -192,9 +192,9 @@ namespace Graphite.Windows
 
             if (File.Exists(filePath))
             {
-                string extension = Path.GetExtension(filePath);
+                string extension = Path.GetExtension(filePath).ToLower();
                 // The extension is matched, in lower case, as a substring of the filter text.
-                bool isImage = DEF_IMAGE_FILTER.Contains(extension.ToLower());
+                bool isImage = DEF_IMAGE_FILTER.Contains(extension);
                 IsImage = isImage;
                 if (!isImage)
                 {
@@ -213,7 +213,7 @@ namespace Graphite.Windows
                 
                     // For media this reads the Source just assigned above, so both branches get
                     // the extension of the same file.
-                    string sourceExtension = isImage ? extension : xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
+                    string sourceExtension = isImage ? extension : MainMediaExtension();
 
                     if (isImage)
                     {
@@ -240,7 +240,7 @@ namespace Graphite.Windows
                         // The toggle starts showing "Pause", matching its unchecked, playing
                         // state.
                         pauseButton.Content = FindResource("pauseContent");
-                        if (DEF_VIDEO_FILTER.Contains(sourceExtension.ToLower()) || xMainMedia.HasVideo)
+                        if (DEF_VIDEO_FILTER.Contains(sourceExtension) || xMainMedia.HasVideo)
                         {
                             xImageMediaPanel.Visibility = Visibility.Hidden;
                             xMainMedia.Visibility = Visibility.Visible;
@@ -256,7 +256,7 @@ namespace Graphite.Windows
                             xImagePnl.Visibility = Visibility.Hidden;
                             xMediaPnl.Visibility = Visibility.Visible;
                         }
-                        else if (DEF_AUDIO_FILTER.Contains(sourceExtension.ToLower()) || xMainMedia.HasAudio)
+                        else if (DEF_AUDIO_FILTER.Contains(sourceExtension) || xMainMedia.HasAudio)
                         {
                             xMainMedia.ScrubbingEnabled = false;
                             xImageMediaPanel.Visibility = Visibility.Hidden;
@@ -359,8 +359,7 @@ namespace Graphite.Windows
             {
                 if (xMainMedia.Source != null)
                 {
-                    string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
+                    if (DEF_AUDIO_FILTER.Contains(MainMediaExtension()))
                     {
                         xHelpMedia.Play();
                     }
@@ -408,8 +407,7 @@ namespace Graphite.Windows
                 pauseButton.Content = FindResource("playContent");
                 if (xMainMedia.Source != null)
                 {
-                    string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
+                    if (DEF_AUDIO_FILTER.Contains(MainMediaExtension()))
                     {
                         xHelpMedia.Pause();
                         // While audio is paused the help clip is paused and xHelpMediaVideo is
@@ -426,8 +424,7 @@ namespace Graphite.Windows
                 pauseButton.Content = FindResource("pauseContent");
                 if (xMainMedia.Source != null)
                 {
-                    string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
+                    if (DEF_AUDIO_FILTER.Contains(MainMediaExtension()))
                     {
                         xHelpMedia.Visibility = Visibility.Visible;
                         xHelpMedia.Play();                        
@@ -443,8 +440,7 @@ namespace Graphite.Windows
             {
                 if (xMainMedia.Source != null)
                 {
-                    string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_VIDEO_FILTER.Contains(extension.ToLower()))
+                    if (DEF_VIDEO_FILTER.Contains(MainMediaExtension()))
                     {
                         xMainMedia.Play();
                         System.Threading.Thread.Sleep(DEF_VIDEO_OFFSET);
@@ -456,14 +452,22 @@ namespace Graphite.Windows
             {
                 if (xMainMedia.Source != null)
                 {
-                    string extension = xMainMedia.Source.IsAbsoluteUri ? Path.GetExtension(xMainMedia.Source.LocalPath) : Path.GetExtension(xMainMedia.Source.OriginalString);
-                    if (DEF_AUDIO_FILTER.Contains(extension.ToLower()))
+                    if (DEF_AUDIO_FILTER.Contains(MainMediaExtension()))
                     {
                         xHelpMedia.Visibility = Visibility.Visible;
                         xHelpMedia.Play();
                         xHelpMediaVideo.Visibility = Visibility.Hidden;
                     }
                 }
+            }
+
+            /// <summary>
+            /// The extension of the main media's file, in lower case as the filters have it.
+            /// </summary>
+            private string MainMediaExtension()
+            {
+                Uri source = xMainMedia.Source;
+                return Path.GetExtension(source.IsAbsoluteUri ? source.LocalPath : source.OriginalString).ToLower();
             }
 
             /// <summary>
