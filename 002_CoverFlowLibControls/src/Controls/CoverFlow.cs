@@ -52,8 +52,7 @@ namespace CoverFlowLib.Controls
         private static readonly Duration MoveTime = new Duration(TimeSpan.FromMilliseconds(300));
 
         private readonly Canvas host = new Canvas();
-        private readonly List<Border> frames = new List<Border>();
-        private readonly Dictionary<string, ImageSource> imageCache = new Dictionary<string, ImageSource>();
+        private Dictionary<string, ImageSource> imageCache = new Dictionary<string, ImageSource>();
         private Size laidOutSize;
 
         static CoverFlow()
@@ -192,7 +191,7 @@ namespace CoverFlowLib.Controls
 
         private static object CoerceSelectedIndex(DependencyObject d, object value)
         {
-            int count = ((CoverFlow)d).frames.Count;
+            int count = ((CoverFlow)d).host.Children.Count;
             if (count == 0)
             {
                 return -1;
@@ -218,7 +217,7 @@ namespace CoverFlowLib.Controls
             {
                 SelectedIndex = index - 1;
             }
-            else if (direction == NavigationDirection.Right && index < frames.Count - 1)
+            else if (direction == NavigationDirection.Right && index < host.Children.Count - 1)
             {
                 SelectedIndex = index + 1;
             }
@@ -230,7 +229,6 @@ namespace CoverFlowLib.Controls
         private void Rebuild()
         {
             host.Children.Clear();
-            frames.Clear();
 
             var usedImages = new Dictionary<string, ImageSource>();
             IEnumerable items = ItemsSource;
@@ -253,16 +251,11 @@ namespace CoverFlowLib.Controls
                         }
                     }
                     Border frame = CreateFrame(image);
-                    frames.Add(frame);
                     host.Children.Add(frame);
                 }
             }
 
-            imageCache.Clear();
-            foreach (KeyValuePair<string, ImageSource> pair in usedImages)
-            {
-                imageCache.Add(pair.Key, pair.Value);
-            }
+            imageCache = usedImages;
 
             int before = SelectedIndex;
             CoerceValue(SelectedIndexProperty);
@@ -297,7 +290,7 @@ namespace CoverFlowLib.Controls
 
             frame.MouseLeftButtonDown += (sender, e) =>
             {
-                int index = frames.IndexOf(frame);
+                int index = host.Children.IndexOf(frame);
                 if (index >= 0)
                 {
                     SelectedIndex = index;
@@ -361,9 +354,9 @@ namespace CoverFlowLib.Controls
             double nextStep = width * SideScale * 0.35;
             int selected = SelectedIndex;
 
-            for (int i = 0; i < frames.Count; i++)
+            for (int i = 0; i < host.Children.Count; i++)
             {
-                Border frame = frames[i];
+                Border frame = (Border)host.Children[i];
                 frame.Width = width;
                 frame.Height = height;
                 Canvas.SetLeft(frame, left);
@@ -375,7 +368,7 @@ namespace CoverFlowLib.Controls
                 double scale = away == 0 ? 1 : SideScale;
                 double skew = away == 0 ? 0 : -Math.Sign(distance) * SideSkew;
 
-                Panel.SetZIndex(frame, frames.Count - away);
+                Panel.SetZIndex(frame, host.Children.Count - away);
                 frame.Opacity = away == 0 ? 1 : Math.Max(0.3, 1 - 0.12 * away);
 
                 var transforms = (TransformGroup)frame.RenderTransform;
