@@ -137,8 +137,7 @@ namespace InkCanvasAdvLib
         public event EventHandler<InkCanvasAdvMediaModeChangedArgs> MediaModeChanged;
 
         /// <summary>
-        /// What a click on the empty board places. Turning a mode on sets
-        /// <see cref="InkCanvas.EditingMode"/> to <see cref="InkCanvasEditingMode.None"/>.
+        /// What a click on the empty board places.
         /// </summary>
         public InkCanvasAdvMediaMode MediaMode
         {
@@ -153,10 +152,6 @@ namespace InkCanvasAdvLib
                 if (value != InkCanvasAdvMediaMode.Text)
                 {
                     activeTextBox = null;
-                }
-                if (value != InkCanvasAdvMediaMode.None && EditingMode != InkCanvasEditingMode.None)
-                {
-                    EditingMode = InkCanvasEditingMode.None;
                 }
                 UpdateCursor();
 
@@ -209,17 +204,11 @@ namespace InkCanvasAdvLib
         }
 
         /// <summary>
-        /// The font family of text items. Null is ignored.
+        /// The font family of text items.
         /// </summary>
         public FontFamily ItemFontFamily
         {
-            set
-            {
-                if (value != null)
-                {
-                    ApplyToTextItems(ref itemFontFamily, value, TextBox.FontFamilyProperty);
-                }
-            }
+            set { ApplyToTextItems(ref itemFontFamily, value, TextBox.FontFamilyProperty); }
         }
 
         /// <summary>

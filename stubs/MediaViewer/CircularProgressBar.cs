@@ -21,14 +21,14 @@ namespace MediaViewer
         /// </summary>
         public static readonly DependencyProperty MinSweepAngleProperty = DependencyProperty.Register(
             "MinSweepAngle", typeof(double), typeof(CircularProgressBar),
-            new FrameworkPropertyMetadata(10.0, OnSweepRangeChanged));
+            new FrameworkPropertyMetadata(10.0));
 
         /// <summary>
         /// Identifies the <see cref="MaxSweepAngle"/> dependency property.
         /// </summary>
         public static readonly DependencyProperty MaxSweepAngleProperty = DependencyProperty.Register(
             "MaxSweepAngle", typeof(double), typeof(CircularProgressBar),
-            new FrameworkPropertyMetadata(270.0, OnSweepRangeChanged));
+            new FrameworkPropertyMetadata(270.0));
 
         // The animated state: the arc's length and the angle it starts at, in degrees clockwise
         // from the top.
@@ -76,15 +76,6 @@ namespace MediaViewer
         }
 
         /// <inheritdoc />
-        protected override Size MeasureOverride(Size constraint)
-        {
-            // Without a set size the indicator takes 24 by 24, or less if offered less.
-            return new Size(
-                Math.Min(24, constraint.Width),
-                Math.Min(24, constraint.Height));
-        }
-
-        /// <inheritdoc />
         protected override void OnRender(DrawingContext drawingContext)
         {
             double size = Math.Min(ActualWidth, ActualHeight);
@@ -125,11 +116,6 @@ namespace MediaViewer
             return new Point(centre.X + radius * Math.Sin(radians), centre.Y - radius * Math.Cos(radians));
         }
 
-        private static void OnSweepRangeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            ((CircularProgressBar)d).UpdateAnimation();
-        }
-
         private void UpdateAnimation()
         {
             if (!IsVisible)
@@ -140,9 +126,7 @@ namespace MediaViewer
                 return;
             }
 
-            double min = Math.Min(MinSweepAngle, MaxSweepAngle);
-            double max = Math.Max(MinSweepAngle, MaxSweepAngle);
-            var sweep = new DoubleAnimation(min, max, new Duration(SweepTime));
+            var sweep = new DoubleAnimation(MinSweepAngle, MaxSweepAngle, new Duration(SweepTime));
             sweep.AutoReverse = true;
             sweep.RepeatBehavior = RepeatBehavior.Forever;
             sweep.EasingFunction = new SineEase { EasingMode = EasingMode.EaseInOut };

@@ -43,7 +43,7 @@ namespace MediaViewer
         }
 
         /// <summary>
-        /// The path of the file shown; null or empty shows nothing.
+        /// The path of the file shown.
         /// </summary>
         public string Source
         {
@@ -94,13 +94,7 @@ namespace MediaViewer
 
         private void Show(string path)
         {
-            host.Child = null;
-            if (string.IsNullOrEmpty(path))
-            {
-                return;
-            }
-
-            string extension = (Path.GetExtension(path) ?? string.Empty).ToLowerInvariant();
+            string extension = Path.GetExtension(path).ToLowerInvariant();
             if (extension != ".txt")
             {
                 host.Child = CreateUnsupported(path, null);

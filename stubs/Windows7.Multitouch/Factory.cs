@@ -1,7 +1,6 @@
 // Small working replacement of the Windows 7 Multitouch .NET interop library (Factory of the WPF
 // part), written for the members this program calls.
 
-using System;
 using System.Windows;
 
 namespace Windows7.Multitouch.WPF
@@ -16,10 +15,6 @@ namespace Windows7.Multitouch.WPF
         /// </summary>
         public static GestureHandler CreateGestureHandler(Window window)
         {
-            if (window == null)
-            {
-                throw new ArgumentNullException("window");
-            }
             return new GestureHandler(window);
         }
     }

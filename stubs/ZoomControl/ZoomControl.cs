@@ -67,7 +67,6 @@ namespace ZoomControl
             // reaches the control (and starts a pan).
             BackgroundProperty.OverrideMetadata(typeof(ZoomControl),
                 new FrameworkPropertyMetadata(Brushes.Transparent));
-            ClipToBoundsProperty.OverrideMetadata(typeof(ZoomControl), new FrameworkPropertyMetadata(true));
         }
 
         /// <summary>
@@ -108,12 +107,6 @@ namespace ZoomControl
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-
-            if (presenter != null)
-            {
-                presenter.ContentSizeChanged -= Presenter_ContentSizeChanged;
-                presenter.RenderTransform = Transform.Identity;
-            }
 
             presenter = GetTemplateChild(PresenterPartName) as ZoomContentPresenter;
             if (presenter != null)
