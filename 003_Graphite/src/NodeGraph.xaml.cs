@@ -37,6 +37,7 @@ namespace Graphite
 		public event Action PresentationEnd;
 		public event Action AutomaticModeChanged;
 		public event Action<string> RenameFile;
+		public event Action GraphLoaded;
 
 		/// <summary>
 		/// The mode setter keeps the buttons in step: the A toggle is checked in auto mode, and the
@@ -1080,6 +1081,8 @@ namespace Graphite
 				Singleton<CameraManager>.Instance.LoadGraph(Graphite.Graph);
 				Graphite.CheckNodesVisibility();
 				Singleton<ClusterManager>.Instance.CalculateAttractions(Graphite.Nodes.ToList());
+				if (GraphLoaded != null)
+					GraphLoaded();
 			}
 		}
 		public void SaveAsGraph()
@@ -1104,6 +1107,8 @@ namespace Graphite
 				Singleton<CameraManager>.Instance.LoadGraph(Graphite.Graph);
 				Graphite.CheckNodesVisibility();
 				Singleton<ClusterManager>.Instance.CalculateAttractions(Graphite.Nodes.ToList());
+				if (GraphLoaded != null)
+					GraphLoaded();
 			}
 		}
 		public void ExportGraphAs()

@@ -79,6 +79,8 @@ namespace NodeGraphWindow
 			GraphControl.PresentationEnd += ShowTopMenu;
 			GraphControl.AutomaticModeChanged += ToggleManualMode;
 			GraphControl.RenameFile += SetTopMenuGraphName;
+			// An opened or imported composition carries its own background id.
+			GraphControl.GraphLoaded += LoadBackgroundImage;
 			KeyUp += GraphControl.CanvasKeyUp;
 			LoadBackgroundImage();
 
@@ -387,7 +389,6 @@ namespace NodeGraphWindow
 
 					case Key.O:
 						GraphControl.ImportGraph();
-						LoadBackgroundImage();
 						break;
 
 					case Key.Z:
@@ -644,9 +645,6 @@ namespace NodeGraphWindow
 					if (fi != null && fi.Extension == ".cmm")
 					{
 						GraphControl.ImportGraph(fi.FullName);
-						// An imported composition can carry its own background id, so the
-						// background is applied again.
-						LoadBackgroundImage();
 						return;
 					}
 				}
@@ -691,7 +689,6 @@ namespace NodeGraphWindow
 			    if ((new FileInfo(args[0])).Extension == ".cmm")
 			    {
 			        GraphControl.ImportGraph(args[0].ToString());
-			        LoadBackgroundImage();
 			    }
 			    else
 			    {
@@ -767,13 +764,11 @@ namespace NodeGraphWindow
 		private void OnLoadGraph(object sender, EventArgs e)
 		{
 			GraphControl.LoadGraph();
-			LoadBackgroundImage();
 		}
 
 		private void OnImportGraph(object sender, EventArgs e)
 		{
 			GraphControl.ImportGraph();
-			LoadBackgroundImage();
 		}
 
 		private void OnExportGraphAs(object sender, EventArgs e)
