@@ -70,8 +70,8 @@ namespace NodeGraphWindow
             // folder and only .jpg files from there are listed, each once.
             if (File.Exists(@"content.c"))
             {
-                var zip = new ZipFile(@"content.c");
-                zip.ExtractAll(m_DropFileDir, ExtractExistingFileAction.OverwriteSilently);
+                using (var zip = new ZipFile(@"content.c"))
+                    zip.ExtractAll(m_DropFileDir, ExtractExistingFileAction.OverwriteSilently);
                 string[] absoluteInputPaths = System.IO.Directory.GetFiles(m_DropFileDir, "*.jpg");
                 foreach (string s in absoluteInputPaths)
                     if (!m_FileDir.Contains(s))
@@ -158,6 +158,9 @@ namespace NodeGraphWindow
                 filename = data.GetData(System.Windows.DataFormats.Text).ToString();
             }
 
+            // Text that cannot be a path, such as one with quotes or angle brackets, is no image.
+            if (filename.IndexOfAny(System.IO.Path.GetInvalidPathChars()) >= 0)
+                return null;
             // Lower-cased so ".JPG" and ".jpg" are accepted alike.
             string ext = System.IO.Path.GetExtension(filename).ToLower();
             string ostr = null;
@@ -184,7 +187,7 @@ namespace NodeGraphWindow
                 {
                     if (!System.IO.Directory.Exists(dir))
                         System.IO.Directory.CreateDirectory(dir);
-                    if (file.ToLower().StartsWith("http://"))
+                    if (file.ToLower().StartsWith("http://") || file.ToLower().StartsWith("https://"))
                     {
                         WebRequest req = WebRequest.Create(file);
                         req.Method = "GET";
@@ -207,10 +210,13 @@ namespace NodeGraphWindow
                         System.IO.File.Copy(file, outf);
                     }
 
-                    // lets store the file for the next time
-                    var zip = new ZipFile(@"content.c");
-                    zip.AddFile(outf);
-                    zip.Save();
+                    // lets store the file for the next time, at the top of the archive, where the
+                    // next opening lists it
+                    using (var zip = new ZipFile(@"content.c"))
+                    {
+                        zip.AddFile(outf, "");
+                        zip.Save();
+                    }
                 }
                 catch (System.Exception e)
                 {
@@ -219,7 +225,8 @@ namespace NodeGraphWindow
             }
 
 
-            return outf;
+            // A copy or download that failed leaves no file, and no cover is added.
+            return File.Exists(outf) ? outf : null;
         }
 
         private void MouseDoubleClickSelect(object sender, MouseButtonEventArgs e)

@@ -155,13 +155,13 @@ namespace NodeGraphWindow
 
 		public void ResetGraph()
 		{
-			// The reset flag and the "Untitled" title are set before the prompt, so they apply
-			// even when the answer is No.
-			graphReset = true;
-			GraphTitle = "Untitled";
-
+			// The reset flag and the "Untitled" title are set only when the answer is Yes.
 			if (System.Windows.Forms.MessageBox.Show("Are you sure you want to reset the entire graph?\n\n This will disconnect and delete all gizmos.", "Reset Graph?", MessageBoxButtons.YesNo) == System.Windows.Forms.DialogResult.Yes)
+			{
+				graphReset = true;
+				GraphTitle = "Untitled";
 				GraphControl.NewGraph();
+			}
 		}
 
 		/// <summary>
@@ -434,7 +434,7 @@ namespace NodeGraphWindow
 
 		protected override void OnMouseRightButtonUp(MouseButtonEventArgs e)
 		{
-			base.OnMouseRightButtonDown(e);
+			base.OnMouseRightButtonUp(e);
 
 			// The menu opens only when the button is released over the canvas at exactly the point
 			// where it was pressed, so a right-drag does not open it.
