@@ -65,7 +65,7 @@ namespace Graphite
                     // Basis property names must be unique within one node, because Dictionary.Add
                     // throws on a repeated key.
                     PropsCount.Add(np.PropertyName, 1); 
-                    Props.Add(new NodeProperty() { PropertyName = np.PropertyName, PropertyValue = np.PropertyValue });
+                    Props.Add(new NodeProperty() { PropertyName = np.PropertyName, PropertyValue = np.PropertyValue, IsBasis = true });
                 }
             }
 
@@ -90,7 +90,7 @@ namespace Graphite
                         }
                         if (IsFind == 0)
                         {
-                            Props.Add(new NodeProperty() { PropertyName = p.PropertyName, PropertyValue = p.PropertyValue });
+                            Props.Add(new NodeProperty() { PropertyName = p.PropertyName, PropertyValue = p.PropertyValue, IsBasis = true });
                             PropsCount.Add(p.PropertyName, 1);
                         }
                     }

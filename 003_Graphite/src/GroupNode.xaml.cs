@@ -149,14 +149,9 @@ namespace Graphite
             {
                 if (item.Type == NodeType.Image || item.Type == NodeType.ImageURL || item.Type == NodeType.Video || item.Type == NodeType.VideoURL || !string.IsNullOrEmpty(item.PresentMedia))
                     list.Add(item);
+                // Short of four, the member's own members are searched too.
                 if (list.Count < 4)
-                {
-                    foreach (Node child in parents)
-                    {
-                        list.AddRange(GetThumbList(child));
-                        if (!(list.Count < 4)) break;
-                    }
-                }
+                    list.AddRange(GetThumbList(item));
             }
 
             // Shuffle before taking four, so which four thumbnails show can change on every

@@ -597,6 +597,8 @@ namespace Graphite
 				wnd.Close();
 				Graphite.IsEnabled = true;
 			};
+			// Closed without Done, the window gives the canvas back too.
+			wnd.Closed += (a, b) => Graphite.IsEnabled = true;
 			Graphite.IsEnabled = false;
 			wnd.Show();
 		}

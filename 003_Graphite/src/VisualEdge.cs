@@ -130,12 +130,12 @@ namespace Graphite
             // Arrowhead length and width
             HeadHeight = 10;
             // Sets both head properties on each draw, so values set from outside are overwritten;
-            // the head runs the full line length, as with (0,0) to (30,40) giving 50 and a drawn
-            // shape of a full-length kite.
+            // the head runs the full line length, as with (0,0) to (30,40) giving 50, so its base
+            // lies across the start point.
             HeadWidth = Math.Sqrt((X1 - X2) * (X1 - X2) + (Y1 - Y2) * (Y1 - Y2));
 
-            // Compute angle and sine/cosine
-            double theta = Math.Atan2(Y2 - Y1, X2 - X1);
+            // Compute angle and sine/cosine, pointing from the tip back along the line
+            double theta = Math.Atan2(Y1 - Y2, X1 - X2);
             // Rotate the offsets by the line angle so the base corners follow its direction.
             double sint = Math.Sin(theta);
             double cost = Math.Cos(theta);
@@ -147,12 +147,12 @@ namespace Graphite
             Point pt1 = new Point(X2, Y2);
 
             // Point on one side at the base of the arrowhead
-            Point pt2 = new Point(X1 + (HeadWidth * cost - HeadHeight * sint),
-                                    Y1 + (HeadWidth * sint + HeadHeight * cost));
+            Point pt2 = new Point(X2 + (HeadWidth * cost - HeadHeight * sint),
+                                    Y2 + (HeadWidth * sint + HeadHeight * cost));
 
             // Point on the other side at the base of the arrowhead
-            Point pt3 = new Point(X1 + (HeadWidth * cost + HeadHeight * sint),
-                                   Y1 - (HeadHeight * cost - HeadWidth * sint));
+            Point pt3 = new Point(X2 + (HeadWidth * cost + HeadHeight * sint),
+                                   Y2 - (HeadHeight * cost - HeadWidth * sint));
 
             // Draw the sides of the arrowhead
             context.BeginFigure(pt0, true, true);   // Filled

@@ -87,10 +87,11 @@ namespace Graphite.Controls
                     }
                     suggestionPopup.IsOpen = true;
 
-                    // A change that removed exactly one character, such as a Backspace, leaves
-                    // nothing selected so the completion is not typed straight back in.
+                    // A change that only removed text, such as a Backspace over a character or
+                    // over a previewed completion, leaves nothing selected so the completion is
+                    // not typed straight back in.
                     if (suggestionListbox.Items.Count > 0)
-                        if (e.Changes.First().RemovedLength != 1)
+                        if (e.Changes.First().AddedLength != 0)
                             suggestionListbox.SelectedIndex = 0;
                 }
                 else

@@ -145,10 +145,10 @@ namespace Graphite.Controls
                 CalculateSeelctionSize();
                 SetValue( SelectionCenterProperty, new Point( Bounds.Width / 2, Bounds.Height / 2 ) );
                 // The slider maximum is the Scale at which the frame fills the inner browser area,
-                // which is the border's size minus its 2-pixel edge on each side. With Bounds 204
-                // wide and a frame 80 wide, the maximum is 200 / 80 = 2.5.
-                ScaleSlider.Maximum = Selection.Width < Selection.Height ?
-                                      (Bounds.Height - 4) / ((Selection.Height) + 0) : (Bounds.Width - 4) / ((Selection.Width) + 0);
+                // which is the border's size minus its 2-pixel edge on each side, on the side that
+                // fills first. With Bounds 204x104 and an 80x60 frame, the maximum is the smaller of
+                // 200 / 80 = 2.5 and 100 / 60 = 1.67.
+                ScaleSlider.Maximum = Math.Min( (Bounds.Height - 4) / Selection.Height, (Bounds.Width - 4) / Selection.Width );
             }
             catch
             {
@@ -396,8 +396,7 @@ namespace Graphite.Controls
             double SelectionWidth = Container.ActualWidth * BrowserWidth / Map.ActualWidth;
             double SelectionHeight = Container.ActualHeight * BrowserHeight / Map.ActualHeight;
 
-            double NewMaximum = SelectionWidth < SelectionHeight ?
-                                      (Bounds.ActualHeight - 4) / ((SelectionHeight) + 0) : (Bounds.ActualWidth - 4) / ((SelectionWidth) + 0);
+            double NewMaximum = Math.Min( (Bounds.ActualHeight - 4) / SelectionHeight, (Bounds.ActualWidth - 4) / SelectionWidth );
             maxScale = NewMaximum;
             scale = NewMaximum;
             ScaleSlider.Maximum = NewMaximum;

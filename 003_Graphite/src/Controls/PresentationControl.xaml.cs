@@ -59,11 +59,12 @@ namespace Graphite.Controls
         {
             InitializeComponent();
             // System.Timers fires on a thread-pool thread, so Next is marshalled to the UI thread
-            // because it creates and closes windows.
+            // because it creates and closes windows. While the show is hidden no slide is opened,
+            // and Unhide resumes it.
             nextTimer.Elapsed += new ElapsedEventHandler((a, b) =>
                 {
                     this.Dispatcher.Invoke(new Action(() =>
-                        {   Next();
+                        {   if (!IsHided) Next();
                         }), null);
                 });
    

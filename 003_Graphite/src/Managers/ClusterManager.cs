@@ -115,7 +115,7 @@ namespace Graphite.Managers
                     // Basis property names must be unique within a node, because a repeated name
                     // makes Add throw.
                     PropertyCalcDictionary.Add(property.PropertyName, 1);
-                    basicNodeProperties.Add(new NodeProperty() { PropertyName = property.PropertyName, PropertyValue = property.PropertyValue });
+                    basicNodeProperties.Add(new NodeProperty() { PropertyName = property.PropertyName, PropertyValue = property.PropertyValue, IsBasis = true });
                 }
             }
 
@@ -142,7 +142,7 @@ namespace Graphite.Managers
                         }
                         if (isPropAlreadyAdded == 0)
                         {
-                            basicNodeProperties.Add(new NodeProperty() { PropertyName = chp.PropertyName, PropertyValue = chp.PropertyValue });
+                            basicNodeProperties.Add(new NodeProperty() { PropertyName = chp.PropertyName, PropertyValue = chp.PropertyValue, IsBasis = true });
                             PropertyCalcDictionary.Add(chp.PropertyName, 1);
                         }
                     }

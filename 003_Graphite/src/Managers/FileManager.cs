@@ -111,7 +111,8 @@ namespace Graphite.Managers
         {
             this.ResetSaveTimer();
             // The app data folder is only working space for exports and imports, so it is emptied
-            // on every start. It is created if it does not exist.
+            // on every start, but for the autosaves of earlier sessions. It is created if it does
+            // not exist.
             this.ClearFolder(this.appDataFolder);
             if ((System.IO.Directory.Exists(this.autosaveFolder) == false))
             {
@@ -135,6 +136,8 @@ namespace Graphite.Managers
                 DirectoryInfo[] di = dir.GetDirectories();
                 foreach (DirectoryInfo subDir in di)
                 {
+                    if (subDir.FullName == this.autosaveFolder)
+                        continue;
                     this.ClearFolder(subDir.FullName);
                     // The subfolder is emptied first, because DirectoryInfo.Delete without
                     // recursion fails on a folder that still has contents.

@@ -149,13 +149,15 @@ namespace Graphite.Managers
                             Graphite.UpdateLayout();
 
                             currentState.Position = restoredState.Position;
-                            currentState.Visual.Color = restoredState.Node.Color;
+                            // The restored node holds the colour saved with the state; the state's
+                            // Node is the live one.
+                            currentState.Visual.Color = node.Color;
                             if (currentState.Visual.NodeIcon is MediaNode)
                             {
                                 MediaNode mn = currentState.Visual.NodeIcon as MediaNode;
                                 if (mn != null)
                                 {
-                                    mn.SourcePath = node.Resource;
+                                    mn.SourcePath = string.IsNullOrEmpty(node.PresentMedia) ? node.Resource : node.PresentMedia;
                                 }
                             }
 

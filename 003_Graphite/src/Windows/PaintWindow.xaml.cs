@@ -164,11 +164,13 @@ namespace Graphite.Windows
             xInkCanvas.DefaultDrawingAttributes = dAttributes;
 
             strokeCollection = xInkCanvas.GetSelectedStrokes();
-            // Selected strokes share the one new attributes object, so they all take the new size
-            // at once.
+            // Selected strokes take the new size on a copy of their own attributes, so they keep
+            // their colour and highlighter setting.
             foreach (Stroke s in strokeCollection)
             {
-                s.DrawingAttributes = dAttributes;
+                s.DrawingAttributes = s.DrawingAttributes.Clone();
+                s.DrawingAttributes.Width = brushSize;
+                s.DrawingAttributes.Height = brushSize;
             }
         }
 
@@ -194,9 +196,11 @@ namespace Graphite.Windows
             xInkCanvas.DefaultDrawingAttributes = dAttributes;
 
             strokeCollection = xInkCanvas.GetSelectedStrokes();
+            // Selected strokes take the new colour and keep their own size.
             foreach (Stroke s in strokeCollection)
             {
-                s.DrawingAttributes = dAttributes;
+                s.DrawingAttributes = s.DrawingAttributes.Clone();
+                s.DrawingAttributes.Color = iColor;
             }
         }
 
