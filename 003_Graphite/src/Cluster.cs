@@ -320,9 +320,8 @@ namespace Graphite
                         }
                         else
                         {
-                            // 6 * w / n is integer division, done before the result becomes a
-                            // double. Example: w = 1 and n = 4 give 1, not 1.5.
-                            NodeValuePair m = new NodeValuePair() { node = nodes[j], attraciton = 6 * w / n };
+                            // 6 * w / n is worked in doubles. Example: w = 1 and n = 4 give 1.5.
+                            NodeValuePair m = new NodeValuePair() { node = nodes[j], attraciton = 6.0 * w / n };
                             Attractions[nodes[i]].Add(m);                       
                         }
                     }
@@ -394,7 +393,8 @@ namespace Graphite
                         sb.Append(" ");
                 }
             }
-            return sb.ToString();
+            // An empty last piece leaves a space after the last tag, which is dropped.
+            return sb.ToString().TrimEnd();
         }
 
         /// <summary>

@@ -181,6 +181,8 @@ namespace Graphite {
         Angle = Angle,
         Order = Order,
         Color = Color,
+        // Color's setter sets the flag, so it is copied after it.
+        CustomColor = CustomColor,
 
         IsVisible = IsVisible,
         IsChildSelected = IsChildSelected,

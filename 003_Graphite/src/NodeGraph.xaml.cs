@@ -878,6 +878,9 @@ namespace Graphite
 				}
 				else
 				{
+					// Without a Present Group the node keeps the flags it had before the click.
+					node.StartSlide = false;
+					node.PresentContent = mPresentContent.IsChecked;
 					System.Windows.MessageBox.Show("Please select Present Group before proceeding.");
 				}
 			}

@@ -71,10 +71,12 @@ namespace Graphite
                     Point ps = source.PointToScreen(bounds.TopLeft);
                     System.Drawing.Point drawPoint = new System.Drawing.Point((int)ps.X, (int)ps.Y);
 
-                    var bmp = new System.Drawing.Bitmap((int)bounds.Width, (int)bounds.Height);
-                    System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp);
-                    g.CopyFromScreen(drawPoint.X, drawPoint.Y, 0, 0, new System.Drawing.Size((int)bounds.Width, (int)bounds.Height));
-                    bmp.Save(fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    using (var bmp = new System.Drawing.Bitmap((int)bounds.Width, (int)bounds.Height))
+                    using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(bmp))
+                    {
+                        g.CopyFromScreen(drawPoint.X, drawPoint.Y, 0, 0, new System.Drawing.Size((int)bounds.Width, (int)bounds.Height));
+                        bmp.Save(fileName, System.Drawing.Imaging.ImageFormat.Jpeg);
+                    }
                 }
                 else
                 {

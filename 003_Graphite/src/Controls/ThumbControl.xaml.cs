@@ -22,6 +22,7 @@ namespace Graphite.Controls
         public event Action ThumbLoaded;
         private SourceTypes _SourceType;
         private string _SourcePath;
+        private RoutedEventHandler _MediaOpened;
 
         #endregion
 
@@ -74,9 +75,11 @@ namespace Graphite.Controls
                 VideoContainer.Position = TimeSpan.FromSeconds(3);
                 VideoContainer.Play();
 
-                // Each call adds another handler, so repeated calls raise ThumbLoaded more than
-                // once per open.
-                VideoContainer.MediaOpened += (a,b) =>
+                // Each call replaces the handler of the call before, so ThumbLoaded is raised once
+                // per open.
+                if (_MediaOpened != null)
+                    VideoContainer.MediaOpened -= _MediaOpened;
+                VideoContainer.MediaOpened += _MediaOpened = (a,b) =>
                 {
                     VideoContainer.Visibility = Visibility.Visible;
                     VideoContainer.Pause();

@@ -258,9 +258,12 @@ namespace Graphite.Controls
 
         public void Dispose()
         {
-            // Only the timeline subscription is removed; the MediaElement event handlers stay
-            // attached and keep this instance reachable from the control.
+            // The MediaElement handlers are removed too, so the control no longer reaches this
+            // instance.
             Timeline.CurrentTimeInvalidated -= Timeline_CurrentTimeInvalidated;
+            VideoControl.MediaOpened -= VideoControl_MediaOpened;
+            VideoControl.MediaEnded -= VideoControl_MediaEnded;
+            VideoControl.MediaFailed -= VideoControl_MediaFailed;
         }
 
         #endregion

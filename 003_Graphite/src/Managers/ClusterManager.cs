@@ -371,9 +371,8 @@ namespace Graphite.Managers
                         {
                             NodeValuePair nvp1 = new NodeValuePair();
                             nvp1.node = nodes[j];
-                            // This is integer arithmetic before it becomes a double, so 6 * 1 / 4
-                            // gives 1, not 1.5; 6 * 2 / 4 gives 3.
-                            nvp1.attraciton = (6 * criteriaTagCount / equalTagsCount);
+                            // Worked in doubles, so 6 * 1 / 4 gives 1.5 and 6 * 2 / 4 gives 3.
+                            nvp1.attraciton = (6.0 * criteriaTagCount / equalTagsCount);
                             Attractions[nodes[i]].Add(nvp1);
                         }
                     }
@@ -450,7 +449,8 @@ namespace Graphite.Managers
                  }
             }
             
-            return allTags.ToString();
+            // An empty last piece leaves a space after the last tag, which is dropped.
+            return allTags.ToString().TrimEnd();
         }
         #endregion
 

@@ -171,7 +171,7 @@ namespace Graphite.Managers
             // has no .cmp path, so either goes through the Save As dialog.
             if (this.isNew || !this.currentFileName.EndsWith(".cmp", StringComparison.OrdinalIgnoreCase))
             {
-                this.SaveGraphWithNewName();
+                returnValue = this.SaveGraphWithNewName();
             }
             else
             {
@@ -183,7 +183,10 @@ namespace Graphite.Managers
             return returnValue;
         }
         
-        private void SaveGraphWithNewName()
+        /// <summary>
+        /// False when the dialog is cancelled and nothing is saved.
+        /// </summary>
+        private bool SaveGraphWithNewName()
         {
             SaveFileDialog s = new SaveFileDialog();
             s.DefaultExt = ".cmp";
@@ -193,13 +196,14 @@ namespace Graphite.Managers
             {
                 this.SaveFile(s.FileName);
                 this.currentFileName = s.FileName;
+                return true;
             }
+            return false;
         }
         
         public bool SaveAsGraph()
         {
-            bool returnValue = true;
-            this.SaveGraphWithNewName();
+            bool returnValue = this.SaveGraphWithNewName();
             return returnValue;
         }
         

@@ -79,7 +79,7 @@ namespace Graphite.Operations
             }
 
             if (newNode.Type == NodeType.Folder)
-                this.Graphite.ReloadVisualNode(node);
+                this.Graphite.ReloadVisualNode(newNode);
 
             // Recurses into every node Utility.ParentNodes returns, attaching each copy under
             // newNode, so the whole subtree is copied.

@@ -113,8 +113,8 @@ namespace Graphite.Utilities
         }
 
         /// <summary>
-        /// The pieces before the last dot are joined without their dots, so "a.b.txt" gives "ab",
-        /// not "a.b"; a string with no dot is returned as is.
+        /// The pieces before the last dot are joined with their dots, so "a.b.txt" gives "a.b"; a
+        /// string with no dot is returned as is.
         /// </summary>
         public static string RemoveExtension(string s)
         {
@@ -124,7 +124,7 @@ namespace Graphite.Utilities
             {
                 for (int i = 0; i < split.Count()-1; i++)
                 {
-                    tmp += split[i];
+                    tmp += (i == 0 ? "" : ".") + split[i];
                 }
             }
             else return s;
@@ -157,9 +157,10 @@ namespace Graphite.Utilities
         /// </summary>
         public static string FetchHTML(string sUrl)
         {
-            System.Net.WebClient client = new System.Net.WebClient();
-
-            return client.DownloadString(sUrl);
+            using (System.Net.WebClient client = new System.Net.WebClient())
+            {
+                return client.DownloadString(sUrl);
+            }
         }
 
         public static string FetchTitleFromHTML(string sHtml)

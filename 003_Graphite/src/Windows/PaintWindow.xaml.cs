@@ -257,8 +257,7 @@ namespace Graphite.Windows
         }
         private void btnBold_Unchecked(object sender, RoutedEventArgs e)
         {
-            // Unchecking bold sets Medium, not Normal.
-            xInkCanvas.ItemFontWeight = FontWeights.Medium;
+            xInkCanvas.ItemFontWeight = FontWeights.Normal;
         }
         private void btnItalic_Checked(object sender, RoutedEventArgs e)
         {
